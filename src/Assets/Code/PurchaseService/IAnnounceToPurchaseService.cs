@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class IAnnounceToPurchaseService : MonoBehaviour
+{
+	void Start ()
+    {
+		
+	}
+	
+	void Update ()
+    {
+		
+	}
+}

@@ -1,0 +1,5 @@
+public class UpdateFullInspectorRootDirectory : FullInspector.fiSettingsProcessor {
+    public void Process() {
+		FullInspector.fiSettings.RootDirectory = "Assets/BubbleShooterFramework/ThirdParty/FullInspector2/";
+    }
+}

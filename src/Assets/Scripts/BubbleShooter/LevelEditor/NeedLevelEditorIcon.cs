@@ -1,0 +1,16 @@
+using UnityEngine;
+
+using InspectorGadgets.Attributes;
+
+namespace QuameVio.BubbleShooter.LevelEditor {
+    public class NeedLevelEditorIcon : MonoBehaviour, INeedLevelEditorIcon {
+        [SerializeField]
+        protected string m_iconKey;
+
+        public string iconKey {
+            get {
+                return m_iconKey;
+            }
+        }
+    }
+}

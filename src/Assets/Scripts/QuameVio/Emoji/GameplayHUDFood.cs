@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace QuameVio.Emoji
+{
+	public class GameplayHUDFood : GameplayHUDCommon 
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using QuameVio.Emoji;
+
+public class FTUEProgress : MonoBehaviour {
+
+	public void FTUETic()
+    {
+        FTUEManager.FTUETic();
+    }
+}

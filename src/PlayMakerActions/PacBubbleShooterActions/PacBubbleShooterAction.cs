@@ -1,0 +1,13 @@
+using UnityEngine;
+using HutongGames.PlayMaker;
+using Tutorial;
+using QuameVio.BubbleShooter;
+using QuameVio.BubbleShooter.Actions;
+using QuameVio.Emoji;
+
+namespace QuameVio.PacPop
+{
+	public class PacBubbleShooterAction : BubbleShooterAction{
+		protected FoodBubbleShooter pacBubbleShooter { get { return this.bubbleShooter as FoodBubbleShooter; } }
+	}
+}

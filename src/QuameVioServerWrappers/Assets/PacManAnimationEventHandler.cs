@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PacManAnimationEventHandler : MonoBehaviour 
+{
+	public void AnimationEvent_Triggered(int eventID)
+	{
+	}
+}

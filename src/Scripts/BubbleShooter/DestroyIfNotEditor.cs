@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfNotEditor : MonoBehaviour
+{
+	void Awake ()
+	{
+		Destroy(gameObject);
+	}
+}
