@@ -1,6 +1,5 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
-using Tutorial;
 using QuameVio.BubbleShooter;
 using QuameVio.BubbleShooter.Actions;
 using QuameVio.Emoji;

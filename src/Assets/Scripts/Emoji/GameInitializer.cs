@@ -1,6 +1,4 @@
 using UnityEngine;
-using SampleClassLibrary.Emoji;
-using SampleClassLibrary.BinarySaveLoadSystem;
 using QuameVio.BubbleShooter;
 
 namespace QuameVio.Emoji

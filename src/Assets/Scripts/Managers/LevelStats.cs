@@ -124,5 +124,7 @@ public enum LevelOutcome {
 	FAILED,
 	WIN,
 	CLOSED,
-	REPLAY
+	REPLAY,
+	COMPLETED,
+	QUIT
 }

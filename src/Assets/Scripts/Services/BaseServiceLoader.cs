@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QuameVio.Utils;
+using Utils;
 using QuameVio.ServerService;
 using UnityEngine;
 using UnityEngine.SceneManagement;

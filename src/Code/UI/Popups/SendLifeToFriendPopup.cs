@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
+using QuameVio.BubbleShooter;
 using QuameVio.Frameworks.Localization;
 using QuameVio.Social;
 

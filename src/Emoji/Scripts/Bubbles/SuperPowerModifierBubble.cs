@@ -94,7 +94,7 @@ namespace QuameVio.Emoji
             switch (whichSuper)
             {
                 case ((int)SuperType.SplitChomp):
-                case ((int)SuperType.Squashé):
+                case ((int)SuperType.Squash):
                     ignoreEffect = false;
                     break;
                 default:

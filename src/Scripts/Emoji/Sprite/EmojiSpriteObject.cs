@@ -1,4 +1,3 @@
-using UnityMadness.PacMan;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using QuameVio.BubbleShooter;
 using QuameVio;
 using QuameVio.ServerService;
-using QuameVio.Frameworks.HUD;
 using QuameVio.Frameworks.Localization;
 
 namespace QuameVio.Emoji

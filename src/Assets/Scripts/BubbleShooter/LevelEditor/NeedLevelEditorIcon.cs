@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using InspectorGadgets.Attributes;
 
 namespace QuameVio.BubbleShooter.LevelEditor {
     public class NeedLevelEditorIcon : MonoBehaviour, INeedLevelEditorIcon {

@@ -153,7 +153,7 @@ namespace QuameVio.BubbleShooter
 		/// </summary>
 		/// <param name="delay">Delay.</param>
 		/// <param name="activateUponPop">If set to <c>true</c> activate upon pop.</param>
-		public void SchedulePop(float delay, bool activateUponPop)
+		public void SchedulePop(float delay, bool activateUponPop = false)
 		{
 			if (isScheduledToPop || isPopped || isDropped)
 				return;

@@ -40,7 +40,7 @@ namespace QuameVio.Emoji
         private bool _mWaitingForFacebookLoginResults;
 
 
-        public void Init(ItemData aItem, HeartReplenishTimer heartReplenishTimer)
+        public void Init(ItemData aItem, HeartReplenishTimer heartReplenishTimer = null)
         {
             m_heartReplenishTimer = heartReplenishTimer;
             item = aItem;

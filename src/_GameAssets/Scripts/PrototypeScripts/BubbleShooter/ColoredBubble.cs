@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using QuameVio.Basics;
-using QuameVio.Templates;
+// using QuameVio.Templates;
 using QuameVio.BubbleShooter.BoardTypes;
 
 namespace QuameVio.BubbleShooter

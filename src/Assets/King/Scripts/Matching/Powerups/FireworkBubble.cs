@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using QuameVio.BubbleShooter;
 
 namespace QuameVio.Emoji
 {

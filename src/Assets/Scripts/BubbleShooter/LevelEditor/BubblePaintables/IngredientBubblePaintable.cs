@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace QuameVio.BubbleShooter.LevelEditor {
     public class IngredientBubblePaintable : BubblePaintable {
-        public IngredientType ingredientType;
+        public BoardTypes.IngredientType ingredientType;
 
         public override void OnClick(LevelEditor levelEditor, GridPosition gridPosition) {
             var bubble = levelEditor.board.GetCell(gridPosition, BubbleLayer.Default);

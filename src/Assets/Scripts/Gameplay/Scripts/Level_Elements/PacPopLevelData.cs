@@ -253,94 +253,94 @@ namespace QuameVio.Emoji
             colorRandomizers = new ColorRandomizer[]
             {
                 new ColorRandomizer(
-                    types: RandomType.r1,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r1,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r2,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r2,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r3,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r3,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r4,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r4,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r5,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r5,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r6,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r6,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r7,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r7,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r8, 
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r8, 
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
                         
                 new ColorRandomizer(
-                    types: RandomType.r9,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r9,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r10,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r10,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r11,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r11,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r12,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r12,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r13,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r13,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r14,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r14,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
 
                 new ColorRandomizer(
-                    types: RandomType.r15,
-                    additionMethod: RandomMethod.each,
-                    white: 1, flash: 1, clear: 1, bubblize: 1,
-                    heal: 0, steel: 0),
+                    randomType: RandomType.r15,
+                    randomMethod: RandomMethod.each,
+                    blueRandomWeight: 1, redRandomWeight: 1, greenRandomWeight: 1, yellowRandomWeight: 1,
+                    purpleRandomWeight: 0, tealRandomWeight: 0),
             };
 
             levelSettings.BubbleCountChangedEvent += OnBubbleCountChanged;

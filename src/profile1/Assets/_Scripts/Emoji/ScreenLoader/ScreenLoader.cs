@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BubbleShooter;
 using QuameVio.BubbleShooter;
 using UnityEngine;
 using Utils;

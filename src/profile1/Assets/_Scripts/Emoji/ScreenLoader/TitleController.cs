@@ -1,21 +1,15 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BubbleShooter;
 using System.Collections;
 using QuameVio.BubbleShooter;
 using System.Collections.Generic;
 using UnityStandardAssets.ImageEffects;
 using Facebook.Unity;
 using Utils;
-using Security;
 using UnityEngine.EventSystems;
 using QuameVio.DataDefines;
-using JalriTor.MobileApplication.SaverSagaGame.Internal;
 using UnityEngine.Purchasing;
-using Store;
-using LogIt;
 using QuameVio.ServerService;
-using QuameVio.Generated;
 
 namespace QuameVio.Emoji
 {

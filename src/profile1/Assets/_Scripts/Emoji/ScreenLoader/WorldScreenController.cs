@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using BubbleShooter;
 using UnityStandardAssets.ImageEffects;
 using QuameVio.BubbleShooter;
 using System.Collections;
-using Store;
-using JalriTor.MobileApplication.SaverSagaGame.Internal;
 using QuameVio.ServerService;
 using QuameVio.Emoji;
-using QuameVio.Generated;
 using Utils;
 
 namespace QuameVio.Emoji

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using QuameVio.ServerService;
-using QuameVio.Asset;
 using Utils;
 
 namespace QuameVio.Emoji

@@ -1,6 +1,5 @@
 using HutongGames.PlayMaker;
 using QuameVio.BubbleShooter;
-using Tutorial;
 using DG.Tweening;
 using QuameVio.Emoji;
 

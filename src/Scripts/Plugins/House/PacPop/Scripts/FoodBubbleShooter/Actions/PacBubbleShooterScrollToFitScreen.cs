@@ -1,6 +1,5 @@
 using HutongGames.PlayMaker;
 using QuameVio.BubbleShooter;
-using Tutorial;
 using UnityEngine;
 using DG.Tweening;
 using QuameVio.Emoji;

@@ -1,6 +1,5 @@
 using HutongGames.PlayMaker;
 using QuameVio.BubbleShooter;
-using Tutorial;
 using QuameVio.Emoji;
 
 namespace QuameVio.PacPop

@@ -141,7 +141,7 @@ namespace QuameVio.Emoji
                     List<IBubble> segment = this.segments[index];
                     segment.Add(bubbleBase);
 
-                    AddFoodIfFood(bubbleBase);
+                    AddFoodIfFood(bubbleBase, true);
                 }
             }
 

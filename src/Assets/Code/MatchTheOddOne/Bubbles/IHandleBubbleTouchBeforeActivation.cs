@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IHandleBubbleTouchBeforeActivation
+    {
+        void OnBubbleTouchBeforeActivation(IBubble bubble);
+    }
+}

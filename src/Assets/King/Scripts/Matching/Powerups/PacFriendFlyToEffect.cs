@@ -1,0 +1,8 @@
+using QuameVio.Emoji;
+
+namespace QuameVio.BubbleShooter
+{
+    public class PacFriendFlyToEffect : FlyToThenEffect
+    {
+    }
+}

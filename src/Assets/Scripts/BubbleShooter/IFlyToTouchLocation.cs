@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace QuameVio.BubbleShooter
+{
+    public interface IFlyToTouchLocation
+    {
+        Vector3 EndPosition { set; }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace QuameVio.ServerService
+{
+    public class DynamicFileService : MonoBehaviour, IService
+    {
+    }
+}

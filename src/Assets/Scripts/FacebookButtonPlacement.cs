@@ -1,0 +1,5 @@
+public enum FacebookButtonPlacement
+{
+    Title,
+    Settings
+}

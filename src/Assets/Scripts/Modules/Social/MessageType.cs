@@ -1,0 +1,8 @@
+namespace QuameVio.ServerService
+{
+    public enum MessageType
+    {
+        requestLife,
+        sentLife
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuameVio.ServerService
+{
+    public interface IAutoDestroyService
+    {
+        void DestroyService();
+    }
+}

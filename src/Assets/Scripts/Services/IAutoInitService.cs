@@ -1,0 +1,7 @@
+namespace QuameVio.ServerService
+{
+    public interface IAutoInitService
+    {
+        void InitService();
+    }
+}

@@ -1,0 +1,43 @@
+using HutongGames.PlayMaker;
+
+namespace QuameVio.BubbleShooter.Actions
+{
+    // Starts a turn unless the game is over or out of bubbles, then lets the player aim and shoot.
+    [ActionCategory("Bubble Shooter")]
+    public class BubbleShooterStartTurn : BubbleShooterAction
+    {
+        private bool m_started;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            m_started = false;
+            if (bubbleShooter.isGameOver || bubbleShooter.IsGameLost())
+            {
+                return;
+            }
+            bubbleShooter.TurnStartEvent += OnTurnStart;
+            bubbleShooter.StartTurn();
+        }
+
+        public override void OnUpdate()
+        {
+            base.OnUpdate();
+            if (m_started)
+            {
+                bubbleShooter.inputEnabled = true;
+                Finish();
+            }
+        }
+
+        public override void OnExit()
+        {
+            bubbleShooter.TurnStartEvent -= OnTurnStart;
+        }
+
+        private void OnTurnStart()
+        {
+            m_started = true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public static class BlockStates
+    {
+        public const int Deadly = 3;
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IHandlePacSuperSpecialCase
+    {
+        void SuperBoardChangeStart();
+        void SuperRestoreVisuals();
+    }
+}

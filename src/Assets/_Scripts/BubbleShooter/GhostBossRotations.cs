@@ -1,0 +1,8 @@
+namespace QuameVio.Emoji
+{
+    public enum GhostBossRotations
+    {
+        Disabled,
+        Random_Once
+    }
+}

@@ -1,0 +1,7 @@
+public enum TargetingScrimType
+{
+    Clear,
+    Cover,
+    Circle,
+    Rect
+}

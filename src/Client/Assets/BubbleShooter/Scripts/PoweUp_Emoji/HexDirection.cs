@@ -1,0 +1,12 @@
+namespace QuameVio.BubbleShooter
+{
+    public enum HexDirection
+    {
+        topLeft,
+        topRight,
+        right,
+        bottomRight,
+        bottomLeft,
+        left
+    }
+}

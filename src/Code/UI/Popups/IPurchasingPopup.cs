@@ -1,0 +1,7 @@
+namespace QuameVio.Emoji
+{
+    public interface IPurchasingPopup
+    {
+        void OnPurchasePressedTrigger(ItemData thisItem);
+    }
+}

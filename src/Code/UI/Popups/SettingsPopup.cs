@@ -1,0 +1,54 @@
+using System;
+using QuameVio.BubbleShooter;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace QuameVio.Emoji
+{
+    public class SettingsPopup : ClosePopup
+    {
+        [SerializeField]
+        private Toggle m_sfxToggle;
+        [SerializeField]
+        private Toggle m_bgmToggle;
+
+        public PopupService popupService { get; set; }
+
+        public event Action<bool> SfxToggleEvent;
+        public event Action<bool> BgmToggleEvent;
+
+        public void SetSfxToggleValue(bool isOn)
+        {
+            m_sfxToggle.isOn = isOn;
+        }
+
+        public void SetBgmToggleValue(bool isOn)
+        {
+            m_bgmToggle.isOn = isOn;
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            m_sfxToggle.onValueChanged.AddListener(OnSfxToggled);
+            m_bgmToggle.onValueChanged.AddListener(OnBgmToggled);
+        }
+
+        protected override void OnDisable()
+        {
+            m_sfxToggle.onValueChanged.RemoveListener(OnSfxToggled);
+            m_bgmToggle.onValueChanged.RemoveListener(OnBgmToggled);
+            base.OnDisable();
+        }
+
+        private void OnSfxToggled(bool isOn)
+        {
+            if (SfxToggleEvent != null) SfxToggleEvent(isOn);
+        }
+
+        private void OnBgmToggled(bool isOn)
+        {
+            if (BgmToggleEvent != null) BgmToggleEvent(isOn);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuameVio.Emoji
+{
+    public enum LevelRewardType
+    {
+        None,
+        Booster,
+        Background,
+        Character,
+        PointValue
+    }
+}

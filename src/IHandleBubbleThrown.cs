@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IHandleBubbleThrown
+    {
+        void OnBubbleThrown(IBubble bubble);
+    }
+}

@@ -1,0 +1,7 @@
+public enum CharacterEnum
+{
+    HIFIVE,
+    GENE,
+    JAILBREAK,
+    NONE
+}

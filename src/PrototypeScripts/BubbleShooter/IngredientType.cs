@@ -1,0 +1,6 @@
+namespace QuameVio.BubbleShooter.BoardTypes
+{
+    public enum IngredientType
+    {
+    }
+}

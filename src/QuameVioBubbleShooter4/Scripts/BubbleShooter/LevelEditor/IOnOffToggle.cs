@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IOnOffToggle
+    {
+        bool isOn { get; set; }
+    }
+}

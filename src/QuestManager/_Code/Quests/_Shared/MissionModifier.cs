@@ -1,0 +1,8 @@
+namespace QuameVio.Emoji
+{
+    public enum MissionModifier
+    {
+        None,
+        WithCharacter
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuameVio.Emoji
+{
+    public enum TimeframeModifier
+    {
+        None,
+        InOneGame,
+        DuringFrenzy
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IGrid<T>
+    {
+    }
+}

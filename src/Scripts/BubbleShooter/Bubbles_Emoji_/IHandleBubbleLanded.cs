@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IHandleBubbleLanded
+    {
+        void OnBubbleLanded(IBubble bubble);
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface ISaveable
+    {
+        string ToSaveString();
+        void Load(string serializedString);
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IHandleOnOffScreen
+    {
+        void HandleOnScreenEnter();
+        void HandleOnScreenExit();
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IOneShotAnimation
+    {
+        event System.Action<IOneShotAnimation> StartEvent;
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuameVio.BubbleShooter
+{
+    public enum RandomMethod
+    {
+        once,
+        each
+    }
+}

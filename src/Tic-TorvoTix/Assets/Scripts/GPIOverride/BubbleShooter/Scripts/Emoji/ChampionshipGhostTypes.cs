@@ -1,0 +1,11 @@
+namespace QuameVio.Emoji
+{
+    public enum ChampionshipGhostTypes
+    {
+        NONE,
+        pinky,
+        blinky,
+        inky,
+        clyde
+    }
+}

@@ -1,0 +1,12 @@
+namespace QuameVio.Emoji
+{
+    public enum ItemType
+    {
+        None,
+        Coins,
+        Gems,
+        Hearts,
+        HeartSlots,
+        Boosters
+    }
+}

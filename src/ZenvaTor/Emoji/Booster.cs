@@ -1,0 +1,11 @@
+namespace QuameVio.Emoji
+{
+    public enum Booster
+    {
+        ExtraTime,
+        SuperFill,
+        BonusScore,
+        DoubleBoxes,
+        RainbowQueue
+    }
+}

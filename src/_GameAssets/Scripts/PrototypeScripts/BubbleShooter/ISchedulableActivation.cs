@@ -1,0 +1,7 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface ISchedulableActivation
+    {
+        void ScheduleActivate(float howMuchTime);
+    }
+}

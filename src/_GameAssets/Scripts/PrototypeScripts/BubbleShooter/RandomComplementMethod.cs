@@ -1,0 +1,9 @@
+namespace QuameVio.BubbleShooter
+{
+    public enum RandomComplementMethod
+    {
+        undefined,
+        notOnce,
+        each
+    }
+}

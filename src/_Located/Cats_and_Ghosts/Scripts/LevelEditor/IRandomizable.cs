@@ -1,0 +1,8 @@
+namespace QuameVio.BubbleShooter
+{
+    public interface IRandomizable
+    {
+        void Randomize();
+        void Normalize();
+    }
+}

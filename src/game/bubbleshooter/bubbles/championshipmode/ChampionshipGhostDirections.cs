@@ -1,0 +1,10 @@
+namespace QuameVio.BubbleShooter
+{
+    public enum ChampionshipGhostDirections
+    {
+        doNothing,
+        downLeft,
+        downRight,
+        downTwo
+    }
+}

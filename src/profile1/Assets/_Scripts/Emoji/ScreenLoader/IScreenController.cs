@@ -1,0 +1,8 @@
+namespace QuameVio.Emoji
+{
+    public interface IScreenController
+    {
+        void StartController();
+        void StopController();
+    }
+}

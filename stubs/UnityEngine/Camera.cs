@@ -1,0 +1,61 @@
+// Stand-in for Unity's UnityEngine.Camera (orthographic screen/world conversion), Ray and Screen (headless engine, see DESIGN.md).
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public bool orthographic = true;
+        public float orthographicSize = 5f;
+
+        public static Camera main
+        {
+            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+        }
+
+        public float aspect
+        {
+            get { return (float)Screen.width / Screen.height; }
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float h = orthographicSize, w = h * aspect;
+            var local = new Vector3((position.x / Screen.width * 2f - 1f) * w, (position.y / Screen.height * 2f - 1f) * h, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Quaternion r = transform.rotation;
+            Vector3 local = new Quaternion(-r.x, -r.y, -r.z, r.w) * (position - transform.position);
+            float h = orthographicSize, w = h * aspect;
+            return new Vector3((local.x / w + 1f) / 2f * Screen.width, (local.y / h + 1f) / 2f * Screen.height, local.z);
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.rotation * new Vector3(0f, 0f, 1f));
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin { get; }
+
+        public Vector3 direction { get; }
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; internal set; } = 1080;
+
+        public static int height { get; internal set; } = 1920;
+    }
+}
