@@ -6,11 +6,6 @@ namespace QuameVio.BubbleShooter
     public enum BubbleColorMask
     {
         none = 0,
-        None = none,
-        NONE = none,
-        empty = none,
-        NoColor = none,
-        Undefined = none,
         blue = 1,
         red = 2,
         green = 4,

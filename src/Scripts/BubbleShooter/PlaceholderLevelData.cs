@@ -27,7 +27,7 @@ namespace QuameVio.BubbleShooter
                 startingBubbles = new ObservedList<BubbleColorMask>();
                 for (int i = 0; i < 3; ++i)
                 {
-                    startingBubbles.Add(BubbleColorMask.empty);
+                    startingBubbles.Add(BubbleColorMask.none);
                 }
             } 
 

@@ -26,7 +26,7 @@ namespace QuameVio.Emoji
 
         public override void OnSpawn()
         {
-            potentialMask = BubbleColorMask.Undefined;
+            potentialMask = BubbleColorMask.none;
             m_hasActivated = false;
             SetArt(m_artPrefab, artPlacement);
             base.OnSpawn();

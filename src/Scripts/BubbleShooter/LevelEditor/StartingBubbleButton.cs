@@ -38,7 +38,7 @@ namespace QuameVio.BubbleShooter.LevelEditor
                     activeIcon = icons[activeColorMask];
                     activeIcon.SetActive(true);
 
-                    colorName.text = m_activeColorMask == BubbleColorMask.empty ? "RANDOM" :  m_activeColorMask.ToString().ToUpper();
+                    colorName.text = m_activeColorMask == BubbleColorMask.none ? "RANDOM" :  m_activeColorMask.ToString().ToUpper();
 
                     int index = 0;
                     foreach (BubbleColorMask color in Enum.GetValues(typeof(BubbleColorMask)))

@@ -24,7 +24,7 @@ namespace QuameVio.Emoji
         public int weight;
         public int targetSelect;
         public CharacterEnum charSelect;
-        public BubbleColorMask color = BubbleColorMask.NONE;
+        public BubbleColorMask color = BubbleColorMask.none;
 
         public List<GrowthDataPoint> curve = new List<GrowthDataPoint>();
     }

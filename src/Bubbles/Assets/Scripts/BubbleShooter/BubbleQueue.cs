@@ -535,7 +535,7 @@ namespace QuameVio.BubbleShooter
             HashSet<BubbleColorMask> board = new HashSet<BubbleColorMask>(colorPool);
 
             //no repeating colors if possible
-            if (startingBubbles != null && startingBubbles.Length > bubblesGenerated && board.Contains(startingBubbles[bubblesGenerated]) && startingBubbles[bubblesGenerated] != BubbleColorMask.NoColor)
+            if (startingBubbles != null && startingBubbles.Length > bubblesGenerated && board.Contains(startingBubbles[bubblesGenerated]) && startingBubbles[bubblesGenerated] != BubbleColorMask.none)
             {
                 //if this exists and is on the board
                 bubbleColor = startingBubbles[bubblesGenerated];
@@ -579,7 +579,7 @@ namespace QuameVio.BubbleShooter
                     bubbleColor = GetRandomColor(new List<BubbleColorMask>(board).ToArray());
                 }
             }
-            if (bubbleColor == BubbleColorMask.NoColor)
+            if (bubbleColor == BubbleColorMask.none)
             {
                 bubbleColor = GetRandomColor(this.board.levelBubbleColors);
             }
@@ -606,7 +606,7 @@ namespace QuameVio.BubbleShooter
             HashSet<BubbleColorMask> board = new HashSet<BubbleColorMask>(colorPool);
 
             //come up with a color weighted generation
-            BubbleColorMask bubbleColor = BubbleColorMask.NoColor;
+            BubbleColorMask bubbleColor = BubbleColorMask.none;
 
             //first, create weighted color list based on board colors and configured weight values
             List<ColorWeight> weightedColorPool = new List<ColorWeight>();

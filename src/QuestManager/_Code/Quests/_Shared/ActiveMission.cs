@@ -67,7 +67,7 @@ namespace QuameVio.Emoji
 
                     if (colorBubble != null)
                     {
-                        if (mission.color == BubbleColorMask.NONE)
+                        if (mission.color == BubbleColorMask.none)
                         {
                             progress++;
                         }
@@ -94,7 +94,7 @@ namespace QuameVio.Emoji
 
                     if (colorBubble != null)
                     {
-                        if (mission.color == BubbleColorMask.NONE)
+                        if (mission.color == BubbleColorMask.none)
                         {
                             progress++;
                         }

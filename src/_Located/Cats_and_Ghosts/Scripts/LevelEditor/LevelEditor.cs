@@ -380,7 +380,7 @@ namespace QuameVio.BubbleShooter.LevelEditor{
 				cWeightPair.weight = 1;
 			}
 			for (int i = 0; i < 3; i++) {
-				this.levelData.startingBubbles [i] = BubbleColorMask.None;
+				this.levelData.startingBubbles [i] = BubbleColorMask.none;
 			}
 			for (int i = 0; i < this.levelData.colorRandomizers.Length; i++) {
 				this.levelData.colorRandomizers [i].randomMethod = RandomMethod.each;

@@ -38,7 +38,7 @@ namespace QuameVio.BubbleShooter
         public override void OnSpawn()
         {
             this.SetArt(this.artPrefab, this.artPlacement);
-            this.bubbleColorMask = BubbleColorMask.None;
+            this.bubbleColorMask = BubbleColorMask.none;
             base.OnSpawn();
         }
 

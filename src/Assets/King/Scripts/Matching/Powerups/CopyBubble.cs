@@ -45,7 +45,7 @@ namespace QuameVio.Emoji
 
 		public override void OnSpawn()
 		{
-			this.potentialMask = BubbleColorMask.None;
+			this.potentialMask = BubbleColorMask.none;
 			this.isRevealed = false;
 			this.isBurst = false;
 			this.myDelay = -1f;
@@ -109,7 +109,7 @@ namespace QuameVio.Emoji
             if (this.muffle)
 			{
 				this.muffle = false;
-				this.potentialMask = BubbleColorMask.None;
+				this.potentialMask = BubbleColorMask.none;
 				this.isRevealed = false;
 			}
 		}
@@ -180,7 +180,7 @@ namespace QuameVio.Emoji
 
 		    if (!isBurst)
 		    {
-			    if ((potentialMask != BubbleColorMask.None) && !muffle)
+			    if ((potentialMask != BubbleColorMask.none) && !muffle)
 				{
 					this.bubbleColorMask = potentialMask;
 					this.isRevealed = true;
@@ -204,7 +204,7 @@ namespace QuameVio.Emoji
 				else
 				{
 					this.muffle = false;
-					this.potentialMask = BubbleColorMask.None;
+					this.potentialMask = BubbleColorMask.none;
 					this.isRevealed = false;
 				}
 		    }

@@ -55,7 +55,7 @@ namespace QuameVio.Emoji
                 startingBubbles = new ObservedList<BubbleColorMask>();
 		        for (int i = 0; i < 3; ++i)
                 {
-                    startingBubbles.Add(BubbleColorMask.None);
+                    startingBubbles.Add(BubbleColorMask.none);
 		        }
             }
         }

@@ -93,7 +93,7 @@ namespace QuameVio.Emoji
                     currentSpriteRenderer.enabled = true;
                 }
             }
-            else if (bubbleColorMask != BubbleColorMask.NONE)
+            else if (bubbleColorMask != BubbleColorMask.none)
             {
                 QuameVioLogger.LogWarning("Found unsupported color for color blind mode - " + bubbleColorMask);
                 SetArt(null, null);
