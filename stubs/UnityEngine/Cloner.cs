@@ -80,7 +80,7 @@ namespace UnityEngine
         }
 
         // Unity's serialized fields: public or [SerializeField], not [NonSerialized], static, readonly or const; through base classes.
-        private static FieldInfo[] SerializedFields(Type type)
+        internal static FieldInfo[] SerializedFields(Type type)
         {
             if (!s_fields.TryGetValue(type, out FieldInfo[] fields))
             {

@@ -1,0 +1,13 @@
+// The scenes of the build (Boot is index 0, Base 1) and the prefabs the game loads by path.
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register()
+    {
+        Engine.RegisterScene("Boot", 0, BootScene.Build);
+        Engine.RegisterScene("Base", 1, BaseScene.Build);
+        Engine.RegisterScene("Blank", 2, BlankScene.Build);
+        Engine.RegisterScene("Gameplay", 3, GameplayScene.Build);
+    }
+}

@@ -1,0 +1,9 @@
+// The Base scene.
+using UnityEngine;
+
+public static class BaseScene
+{
+    public static void Build()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// The Boot scene.
+using UnityEngine;
+
+public static class BootScene
+{
+    public static void Build()
+    {
+    }
+}

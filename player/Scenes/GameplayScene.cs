@@ -1,0 +1,9 @@
+// The Gameplay scene.
+using UnityEngine;
+
+public static class GameplayScene
+{
+    public static void Build()
+    {
+    }
+}
