@@ -57,6 +57,7 @@ public static class Player
                 output.WriteLine("error: " + line + ": " + e.Message);
             }
         }
+        Engine.SendToAll("OnApplicationQuit", null);
         output.Flush();
         return 0;
     }

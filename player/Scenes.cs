@@ -5,9 +5,10 @@ public static class Scenes
 {
     public static void Register()
     {
-        Engine.RegisterScene("Boot", 0, BootScene.Build);
-        Engine.RegisterScene("Base", 1, BaseScene.Build);
-        Engine.RegisterScene("Blank", 2, BlankScene.Build);
-        Engine.RegisterScene("Gameplay", 3, GameplayScene.Build);
+        Engine.RegisterScene("Boot", 0, BootScene.Create);
+        Engine.RegisterScene("Base", 1, BaseScene.Create);
+        Engine.RegisterScene("Blank", 2, BlankScene.Create);
+        Engine.RegisterScene("Gameplay", 3, GameplayScene.Create);
+        BasePrefabs.Register();
     }
 }

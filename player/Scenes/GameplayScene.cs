@@ -1,9 +1,60 @@
-// The Gameplay scene.
+// The Gameplay scene: the round. GameInitializer starts ActualGame from the level configuration, with the scene's cameras,
+// popups, music and FTUE. Opened directly (as a designer opens it), it also brings the services and profile the Base scene keeps.
+using QuameVio.BubbleShooter;
+using QuameVio.Emoji;
+using QuameVio.ServerService;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using static ShooterPrefabs;
 
 public static class GameplayScene
 {
-    public static void Build()
+    public static void Create()
     {
+        if (!Utils.MBSingleton<BaseServiceLoader>.Exists)
+        {
+            // As the Base scene has them; its missions: two cohorts with no missions yet, one mission a level up to the cap.
+            var services = new GameObject("Services");
+            Build.Make<LocalNotifications>(Build.Make<EmojiServiceLoader>(services).gameObject);
+            var missions = ScriptableObject.CreateInstance<MissionDatabase>();
+            missions.cohorts.AddRange(new[] { new MissionCohort(), new MissionCohort { name = "A" } });
+            var levels = ScriptableObject.CreateInstance<PlayerLevelDatabase>();
+            while (levels.levels.Count < levels.levelCap)
+            {
+                levels.AddNewLevel();
+            }
+            Build.Make<MissionService>(services, "m_MissionDatabase", missions, "m_PlayerLevelDatabase", levels);
+        }
+        // The round's end reports the score to the leaderboard, through the player data server.
+        Build.Make<BaseLeaderboardService>(new GameObject("LeaderboardService"));
+        Build.Make<EmojiDynamoDB>(new GameObject("EmojiDynamoDB"));
+        // The level background and its music, which BackgroundManager loads by path.
+        foreach (string asset in new[] { "Music0", "Frenzy0" })
+        {
+            Engine.RegisterResource("Backgrounds/" + asset, new AudioClip { name = asset });
+        }
+        Engine.RegisterResource("Backgrounds/Background0", new Sprite { name = "Background0" });
+        // Dropping bubbles fall through the board, the queue and each other, and bounce off the walls.
+        foreach (int layer in new[] { BubblePrefabs.BubbleLayer, QueueLayer, DropLayer })
+        {
+            Physics2D.IgnoreLayerCollision(DropLayer, layer);
+        }
+        Camera gameCamera = Build.Make<Camera>(new GameObject("GameCamera") { tag = "MainCamera" }, "orthographicSize", 10f);
+        gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+        Camera uiCamera = Build.Make<Camera>(new GameObject("UICamera"));
+        Build.Make<EventSystem>(new GameObject("EventSystem"));
+        // PopupService keeps the popups it made in tables shared by every scene, so it lists the Base keys too.
+        var popups = Build.Make<PopupService>(new GameObject("PopupService"), "popupConfigList", BasePrefabs.Popups(), "dimPopupPrefab", BasePrefabs.DimPopup);
+        BubbleDatabase bubbles = BubblePrefabs.Database();
+        FoodBubbleShooter shooter = FoodShooter(bubbles);
+        BaseGameplayHUD hud = HudPrefabs.GameplayHud();
+        var ftue = new GameObject("FTUEManager");
+        var scrim = new GameObject("Scrim");
+        scrim.transform.SetParent(ftue.transform, false);
+        Build.Make<FTUEManager>(ftue, "m_scrim", Build.Make<TargetingScrim>(scrim), "m_FTUEDatabase", ScriptableObject.CreateInstance<FTUEDatabase>());
+        Build.Make<FTUEForceLevel>(ftue, "bubbleDatabase", bubbles);
+        Build.Make<GameInitializer>(new GameObject("GameInitializer"), "gamePrefab", Game<ActualGame>(shooter, hud), "testPrefab", Game<TestGame>(shooter, hud),
+            "popupService", popups, "saveService", SaveService.Instance, "uiCamera", uiCamera, "gameCamera", gameCamera,
+            "bgmSetup", Build.Make<BackgroundMusicSetup>(new GameObject("Background")), "m_cameraShakeScript", gameCamera.gameObject.AddComponent<CameraShake>());
     }
 }

@@ -9,6 +9,7 @@ using QuameVio.BubbleShooter;
 /// </summary>
 public class ChunkData
 {
+    private const int BOARD_COLUMNS = 11; // odd rows hold one cell less
     private readonly List<ChunkDataBubble> m_bubbles = new List<ChunkDataBubble>();
 
     public void AddBubble(ChunkDataBubble bubble)
@@ -24,6 +25,10 @@ public class ChunkData
         {
             int newCol = m_bubbles[i].Col + col;
             int newRow = m_bubbles[i].Row + row;
+            if (newCol >= BOARD_COLUMNS - newRow % 2)
+            {
+                continue;
+            }
             JObject data = JObject.Parse(m_bubbles[i].BubbleData);
             data["col"] = newCol;
             data["row"] = newRow;

@@ -297,7 +297,7 @@ namespace QuameVio.BubbleShooter
                     for (int i = 0; i < BubbleColorMaskExtensions.BubbleColorMaskList.Count; i++)
                     {
                         var bubbleColor = BubbleColorMaskExtensions.BubbleColorMaskList[i];
-                        if (bubble.bubbleColorMask.IsColor(bubbleColor) && !bubble.bubbleColorMask.IsEverything())
+                        if (bubbleColor.HasColor() && bubble.bubbleColorMask.IsColor(bubbleColor) && !bubble.bubbleColorMask.IsEverything())
                         {
                             hashset.Add(bubbleColor);
                         }

@@ -267,6 +267,8 @@ namespace QuameVio.Emoji
                 default:
                     Debug.LogError("GameMode is unknown or set to default. This might be a problem. - " + CurGameMode.ToString());
                     bubbleShooter = Instantiate(bubbleShooterPrefab);
+                    pacManBubbleShooter.SaveService = saveService;
+                    pacManBubbleShooter.GameCamera = GameCamera;
                     break;
             }
 

@@ -17,8 +17,6 @@ namespace QuameVio.BubbleShooter
 
         public event Action PauseEvent;
 
-        public bool IsGamePaused { get; set; }
-
         public virtual void Init(Camera uiCamera, BubbleShooter bubbleShooter)
         {
             this.bubbleShooter = bubbleShooter;

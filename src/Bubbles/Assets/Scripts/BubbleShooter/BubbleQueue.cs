@@ -417,6 +417,10 @@ namespace QuameVio.BubbleShooter
                             BubbleAddedEvent(bubble);
                         }
                     }
+                    else
+                    {
+                        break;
+                    }
                 }
                     
                 if (bubble != null)

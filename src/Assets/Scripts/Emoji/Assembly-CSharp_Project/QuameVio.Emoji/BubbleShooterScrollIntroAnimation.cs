@@ -14,6 +14,8 @@ namespace QuameVio.BubbleShooter
             Transform container = board.bubbleContainer;
             Vector3 start = container.position;
             Vector3 end = start + Vector3.up * board.GetScrollAmount(board.maxRowsOnScreen, true);
+            // Sorts the board into rows on and off screen where it starts, so the rows scrolled into view are then shown.
+            BoardOnScreenDetector.moving = true;
             for (m_timer = 0f; m_timer < m_duration; m_timer += Time.deltaTime)
             {
                 container.position = Vector3.Lerp(start, end, m_timer / m_duration);

@@ -703,7 +703,7 @@ namespace QuameVio.Emoji
 
         public override bool IsGameWon()
         {
-            return this.FoodCountSegment <= 0;
+            return this.FoodCountMaxSegment > 0 && this.FoodCountSegment <= 0;
         }
 
         public override bool IsGameLost()

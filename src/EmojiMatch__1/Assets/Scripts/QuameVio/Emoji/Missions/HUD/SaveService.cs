@@ -53,16 +53,32 @@ namespace QuameVio.Emoji
             get { return Path.Combine(Application.persistentDataPath, FILE_NAME); }
         }
 
+        // Each scene has its own SaveService (scene components point at it); it reads the file that the last one saved.
         private void Awake()
         {
-            if (s_instance != null && s_instance != this)
-            {
-                Destroy(gameObject);
-                return;
-            }
             s_instance = this;
-            DontDestroyOnLoad(gameObject);
             Load();
+        }
+
+        private void OnDestroy()
+        {
+            if (m_playerData != null)
+            {
+                Save(false);
+            }
+        }
+
+        private void OnApplicationPause(bool paused)
+        {
+            if (paused)
+            {
+                Save(false);
+            }
+        }
+
+        private void OnApplicationQuit()
+        {
+            Save(false);
         }
 
         private void Load()
