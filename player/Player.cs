@@ -208,7 +208,9 @@ public static class Player
         }
         Board board = shooter.board;
         var s = new StringBuilder();
-        s.AppendLine("score " + shooter.score + ", shots " + (shooter.bubbleQueue != null ? shooter.bubbleQueue.bubbleCount : 0));
+        BubbleQueue queue = shooter.bubbleQueue;
+        s.AppendLine("score " + shooter.score + ", shots " + (queue != null ? queue.bubbleCount : 0)
+            + ", queue " + (queue != null ? string.Join(" ", queue.bubbles.Where(b => b != null).Select(Cell)) : ""));
         for (int row = Math.Max(0, board.firstOccupiedRow); row <= board.lastOccupiedRow; row++)
         {
             if (!OnScreen(board, row))

@@ -5,7 +5,9 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random s_random = new System.Random();
+        // Seeded from PLAYER_SEED when set, so a test's run repeats.
+        private static readonly System.Random s_random = int.TryParse(Environment.GetEnvironmentVariable("PLAYER_SEED"), out int seed)
+            ? new System.Random(seed) : new System.Random();
 
         public static int Range(int minInclusive, int maxExclusive)
         {
