@@ -15,6 +15,7 @@ public static class Player
 {
     private static TextWriter s_out = Console.Out;
     private static Vector3 s_pointer;
+    private static int s_button;
 
     public static int Main(string[] args)
     {
@@ -26,6 +27,7 @@ public static class Player
     {
         s_out = output;
         Engine.Reset();
+        ServerStart.Start();
         Scenes.Register();
         int at = Array.IndexOf(args, "--scene");
         if (at >= 0 && at + 1 < args.Length)
@@ -80,7 +82,8 @@ public static class Player
                 Frames((int)Math.Round(Number(words[1]) * 60));
                 break;
             case "tap":
-                Tap(rest);
+                bool right = words.Length == 3 && words[2] == "right";
+                Tap(right ? words[1] : rest, right);
                 break;
             case "touch":
                 Pointer(words, true);
@@ -89,12 +92,12 @@ public static class Player
                 Pointer(words, true);
                 break;
             case "release":
-                Engine.Pointer(s_pointer, false);
+                Engine.Pointer(s_pointer, false, s_button);
                 Frames(1);
                 break;
             case "shoot":
                 Pointer(words, true);
-                Engine.Pointer(s_pointer, false);
+                Engine.Pointer(s_pointer, false, s_button);
                 Frames(1);
                 break;
             case "key":
@@ -141,24 +144,26 @@ public static class Player
         return float.Parse(text, CultureInfo.InvariantCulture);
     }
 
-    // The pointer pressed at a world point, through the main camera; one frame.
+    // The pointer (the right button when the last word says so) pressed at a world point, through the main camera; one frame.
     private static void Pointer(string[] words, bool pressed)
     {
         var world = new Vector3(Number(words[1]), Number(words[2]), 0f);
         s_pointer = Camera.main != null ? Camera.main.WorldToScreenPoint(world) : world;
+        s_button = words.Length > 3 && words[3] == "right" ? 1 : 0;
         EventSystem.pointerOverUI = false;
-        Engine.Pointer(s_pointer, pressed);
+        Engine.Pointer(s_pointer, pressed, s_button);
         Frames(1);
     }
 
-    // Clicks the active UI object of that name, or the OnGUI button with that label; one frame.
-    private static void Tap(string name)
+    // Clicks (with the right button if asked) the active UI object of that name, or the OnGUI button with that label; one frame.
+    private static void Tap(string name, bool right)
     {
         MonoBehaviour target = Object.FindObjectsOfType<MonoBehaviour>()
             .FirstOrDefault(c => c.gameObject.name == name && c is IPointerClickHandler && c.gameObject.activeInHierarchy);
         if (target != null)
         {
-            ((IPointerClickHandler)target).OnPointerClick(new PointerEventData(EventSystem.current));
+            var click = new PointerEventData(EventSystem.current) { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left };
+            ((IPointerClickHandler)target).OnPointerClick(click);
         }
         else if (GUI.buttons.Contains(name))
         {
@@ -191,9 +196,13 @@ public static class Player
                 s.AppendLine("text " + text.gameObject.name + ": " + text.text.Replace("\n", " / "));
             }
         }
+        foreach (InputField field in Object.FindObjectsOfType<InputField>())
+        {
+            s.AppendLine("field " + field.gameObject.name + ": " + field.text);
+        }
         var buttons = Object.FindObjectsOfType<Selectable>().Where(b => b is IPointerClickHandler).Select(b => b.gameObject.name);
         s.AppendLine("buttons: " + string.Join(", ", buttons.Concat(GUI.buttons).Distinct()));
-        var clips = Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null).Select(a => a.clip.name);
+        var clips = Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null && a.volume > 0f && !a.mute).Select(a => a.clip.name);
         s.AppendLine("playing: " + string.Join(", ", clips));
         return s.ToString();
     }
@@ -202,6 +211,11 @@ public static class Player
     public static string BoardText()
     {
         BubbleShooter shooter = BubbleShooter.instance;
+        var editor = Object.FindObjectOfType<QuameVio.BubbleShooter.LevelEditor.LevelEditor>();
+        if ((shooter == null || shooter.board == null) && editor != null)
+        {
+            return EditorBoardText(editor);
+        }
         if (shooter == null || shooter.board == null)
         {
             return "no board\n";
@@ -221,6 +235,26 @@ public static class Player
             for (int col = 0; col < board.colCount; col++)
             {
                 s.Append(Cell(board.GetCell(col, row))).Append(' ');
+            }
+            s.AppendLine();
+        }
+        return s.ToString();
+    }
+
+    // The level editor's board: the level's name, size and shot count, then every row ('R' for a random bubble).
+    private static string EditorBoardText(QuameVio.BubbleShooter.LevelEditor.LevelEditor editor)
+    {
+        Board board = editor.board;
+        var s = new StringBuilder();
+        s.AppendLine("level " + editor.levelName.text + ", rows " + board.rowCount + ", shots " + editor.bubbleCounterUI.value);
+        for (int row = 0; row < board.rowCount; row++)
+        {
+            s.Append(row.ToString().PadLeft(4)).Append(row % 2 == 1 ? " |  " : " | ");
+            for (int col = 0; col < board.colCount - row % 2; col++)
+            {
+                IBubble bubble = board.GetCell(col, row);
+                bool random = bubble is ColoredBubble c && c && c.isRandomizable && c.bubbleColorMask == BubbleColorMask.none;
+                s.Append(random ? 'R' : Cell(bubble)).Append(' ');
             }
             s.AppendLine();
         }

@@ -9,6 +9,8 @@ public static class Scenes
         Engine.RegisterScene("Base", 1, BaseScene.Create);
         Engine.RegisterScene("Blank", 2, BlankScene.Create);
         Engine.RegisterScene("Gameplay", 3, GameplayScene.Create);
+        Engine.RegisterScene("LevelEditor", 4, LevelEditorScene.Create);
+        Engine.RegisterScene("LevelEditor_mc", 5, LevelEditorMcScene.Create);
         BasePrefabs.Register();
     }
 }

@@ -15,9 +15,11 @@ public static class BasePrefabs
 
     public static void Register()
     {
-        Engine.RegisterResource("Screens/TitleScreen", Engine.Prefab(() => Build.Object("TitleScreen", null, typeof(TitleController))));
+        Engine.RegisterResource("Screens/TitleScreen", Engine.Prefab(() => SocialPrefabs.Title(Build.Object("TitleScreen", null, typeof(TitleController)))));
         Engine.RegisterResource("Screens/World1Screen", Engine.Prefab(WorldScreen));
-        Engine.RegisterResource("Screens/CollectionScreen", Engine.Prefab(() => Build.Object("CollectionScreen", null, typeof(CollectionScreenController))));
+        Engine.RegisterResource("Screens/CollectionScreen", Engine.Prefab(CollectionPrefabs.Screen));
+        StorePrefabs.Register();
+        CollectionPrefabs.Register();
         Engine.RegisterResource("Loading/LoadingScreen", Engine.Prefab(LoadingScreen));
         DimPopup = Engine.Prefab(() => Popup(typeof(AnimatorPopup), "DimPopup", null).gameObject);
         s_popups = null;
@@ -49,21 +51,20 @@ public static class BasePrefabs
             Build.Make<ClickCall>(Build.Object("Key" + digit, age.transform, typeof(Button)), "target", age, "method", "NumKeyPressed", "argument", digit);
         }
         var popups = new List<PopupConfig> { new PopupConfig { key = "AgeGatePopup", popupPrefab = age.gameObject } };
-        foreach (var (type, title) in new[] { (typeof(LevelInfoPopup), "Level 1"), (typeof(SettingsPopup), "Settings"),
-            (typeof(BuyLivesPopup), "More lives"), (typeof(AppExitPopup), "Quit the game?") })
+        foreach (var (type, title) in new[] { (typeof(BuyLivesPopup), "More lives"), (typeof(AppExitPopup), "Quit the game?") })
         {
             popups.Add(new PopupConfig { key = type.Name, popupPrefab = Popup(type, type.Name, null, title).gameObject });
         }
+        popups.AddRange(SocialPrefabs.Popups());
+        popups.AddRange(StorePrefabs.Popups());
+        popups.AddRange(CollectionPrefabs.Popups());
         return popups;
     }
 
     private static GameObject WorldScreen()
     {
         GameObject screen = Build.Object("World1Screen", null, typeof(Camera));
-        GameObject missions = Build.Object("MissionHud", screen.transform);
-        Build.Make<MissionHUDManager>(missions, "levelProgressBar", Build.Make<UIImagerFillMeter>(Build.Object("LevelProgressBar", missions.transform)));
-        GameObject emojiSaved = Build.Object("EmojiSaved", null, typeof(EmojiSaved));
-        Build.Make<WorldScreenController>(screen, "m_missionHUD", missions.GetComponent<MissionHUDManager>(), "m_emojiSavedPrefab", emojiSaved);
+        Build.Make<WorldScreenController>(screen, "m_missionHUD", MissionPrefabs.Hud(screen.transform), "m_emojiSavedPrefab", CollectionPrefabs.EmojiSaved());
         return screen;
     }
 

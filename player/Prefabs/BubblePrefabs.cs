@@ -15,25 +15,23 @@ public static class BubblePrefabs
     private static readonly BubbleColorMask[] Colors =
         { BubbleColorMask.blue, BubbleColorMask.red, BubbleColorMask.green, BubbleColorMask.yellow, BubbleColorMask.pink, BubbleColorMask.purple };
 
-    // Type 1 is the coloured bubble of the board and the queue, 2 the stand-in that the board loads first, 5 the anchor cloud,
-    // 46 the super that a full meter puts in the queue (Hi Five's), 79 the bomb that bonus mode turns the other bubbles into.
+    // Type 1 is the coloured bubble of the board and the queue, 2 the stand-in that the board loads first, 5 the anchor cloud;
+    // the special bubbles are SpecialBubblePrefabs'.
     public static BubbleDatabase Database()
     {
         Dictionary<BubbleColorMask, GameObject> arts = Colors.ToDictionary(c => c, c => Art(c + "Art"));
         var pops = Colors.Select(c => new ColorGameObjectPair { color = c, gameObject = PopEffect(c + "Pop") }).ToArray();
         arts[BubbleColorMask.none] = Art("CloudArt");
-        GameObject chomp = Art("SuperChompArt"), blast = PopEffect("SuperChompPop");
         var art = arts.Select(a => new ColorGameObjectPlacement { color = a.Key, gameObject = a.Value }).ToArray();
         var db = ScriptableObject.CreateInstance<BubbleDatabase>();
-        Build.Set(db, "m_bubblePrefabs", new Dictionary<int, GameObject>
+        var prefabs = new Dictionary<int, GameObject>
         {
             { 1, Colored<PacColoredBubble>("PacColoredBubble", art, pops, "m_colorBasedPopEffects", pops, "m_geneSuperPopEffect", pops[0].gameObject) },
             { 2, Engine.Prefab(() => Build.Make<PlaceHolderBubble>(Bubble("PlaceHolderBubble")).gameObject) },
             { 5, Colored<ColoredBubble>("AnchorCloud", art, pops, "m_isAnchor", true) },
-            { 46, Engine.Prefab(() => Build.Make<SuperChompBubble>(Bubble("SuperChompBubble"), "artPrefab", chomp, "m_superArtPrefab", chomp, "popEffectPrefab", blast,
-                "m_popEffectLevel1", blast, "m_popEffectLevel2", blast, "m_popEffectLevel3", blast).gameObject) },
-            { 79, Engine.Prefab(() => Build.Make<BombBubble>(Bubble("BombBubble"), "m_artPrefab", Art("BombArt"), "popEffectPrefab", blast).gameObject) },
-        });
+        };
+        SpecialBubblePrefabs.Add(prefabs, art, pops);
+        Build.Set(db, "m_bubblePrefabs", prefabs);
         return db;
     }
 
@@ -50,7 +48,7 @@ public static class BubblePrefabs
     }
 
     // A bubble on the bubble layer, with the circle collider that aiming and landing find.
-    private static GameObject Bubble(string name)
+    public static GameObject Bubble(string name)
     {
         var go = new GameObject(name) { layer = BubbleLayer };
         go.AddComponent<CircleCollider2D>().radius = 0.5f;
@@ -69,9 +67,9 @@ public static class BubblePrefabs
         return Engine.Prefab(() => Build.Make<ScoreTextEffect>(new GameObject(name)).gameObject);
     }
 
-    public static GameObject Art(string name)
+    public static GameObject Art(string name, params Type[] more)
     {
-        return Poolable<BubbleArtPoolable>(name, typeof(SpriteRenderer));
+        return Poolable<BubbleArtPoolable>(name, more.Prepend(typeof(SpriteRenderer)).ToArray());
     }
 
     public static GameObject Poolable<T>(string name, params Type[] more) where T : Component

@@ -1,4 +1,4 @@
-// Stands in for a Button onClick entry set in the Inspector (a persistent call): calls target's method with a fixed int.
+// Stands in for a Button onClick entry set in the Inspector (a persistent call): calls target's method (with a fixed int if it takes one).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,6 +10,7 @@ public class ClickCall : MonoBehaviour
 
     void Awake()
     {
-        GetComponent<Button>().onClick.AddListener(() => target.GetType().GetMethod(method).Invoke(target, new object[] { argument }));
+        GetComponent<Button>().onClick.AddListener(() => target.GetType().GetMethod(method)
+            .Invoke(target, target.GetType().GetMethod(method).GetParameters().Length == 0 ? null : new object[] { argument }));
     }
 }

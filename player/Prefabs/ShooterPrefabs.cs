@@ -38,7 +38,7 @@ public static class ShooterPrefabs
     }
 
     // The board with its scrolling bubble container, the ceiling that stops shots and the side walls they bounce off.
-    private static Board Board()
+    public static Board Board()
     {
         return Engine.Prefab(() =>
         {

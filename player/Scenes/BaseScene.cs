@@ -12,8 +12,9 @@ public static class BaseScene
         var services = new GameObject("Services");
         Build.Make<EmojiServiceLoader>(services);
         Build.Make<LocalNotifications>(services);
-        Build.Make<MissionService>(services, "m_MissionDatabase", Missions(), "m_PlayerLevelDatabase", Levels());
+        MissionPrefabs.Service(services);
         Build.Make<GameConstants>(new GameObject("GameConstants"));
+        SocialPrefabs.Services();
         SaveService save = Build.Make<SaveService>(new GameObject("SaveService"));
         Build.Make<AudioManager>(new GameObject("AudioManager"));
         Camera camera = Build.Make<Camera>(new GameObject("MainCamera") { tag = "MainCamera" });
@@ -30,26 +31,6 @@ public static class BaseScene
         // The lives, coins and gems texts and buttons go on the HUD, which the title screen hides.
         Wire(new GameObject("BaseSceneController").AddComponent<BaseSceneController>(), hud.transform, "m_hud", hud.GetComponent<BaseHud>(),
             "m_screenLoader", screens, "m_popupService", popups, "m_saveService", save, "m_heartReplenishTimer", timer, "m_mainCamera", camera);
-    }
-
-    // Two mission cohorts (CONTROL and A, which MissionService reads) with no missions yet.
-    private static MissionDatabase Missions()
-    {
-        var db = ScriptableObject.CreateInstance<MissionDatabase>();
-        db.cohorts.Add(new MissionCohort());
-        db.cohorts.Add(new MissionCohort { name = "A" });
-        return db;
-    }
-
-    // One mission needed a level, up to the level cap.
-    private static PlayerLevelDatabase Levels()
-    {
-        var db = ScriptableObject.CreateInstance<PlayerLevelDatabase>();
-        while (db.levels.Count < db.levelCap)
-        {
-            db.AddNewLevel();
-        }
-        return db;
     }
 
     private static GameObject Child(string name, GameObject parent)

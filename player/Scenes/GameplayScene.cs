@@ -11,20 +11,7 @@ public static class GameplayScene
 {
     public static void Create()
     {
-        if (!Utils.MBSingleton<BaseServiceLoader>.Exists)
-        {
-            // As the Base scene has them; its missions: two cohorts with no missions yet, one mission a level up to the cap.
-            var services = new GameObject("Services");
-            Build.Make<LocalNotifications>(Build.Make<EmojiServiceLoader>(services).gameObject);
-            var missions = ScriptableObject.CreateInstance<MissionDatabase>();
-            missions.cohorts.AddRange(new[] { new MissionCohort(), new MissionCohort { name = "A" } });
-            var levels = ScriptableObject.CreateInstance<PlayerLevelDatabase>();
-            while (levels.levels.Count < levels.levelCap)
-            {
-                levels.AddNewLevel();
-            }
-            Build.Make<MissionService>(services, "m_MissionDatabase", missions, "m_PlayerLevelDatabase", levels);
-        }
+        Services();
         // The round's end reports the score to the leaderboard, through the player data server.
         Build.Make<BaseLeaderboardService>(new GameObject("LeaderboardService"));
         Build.Make<EmojiDynamoDB>(new GameObject("EmojiDynamoDB"));
@@ -56,5 +43,16 @@ public static class GameplayScene
         Build.Make<GameInitializer>(new GameObject("GameInitializer"), "gamePrefab", Game<ActualGame>(shooter, hud), "testPrefab", Game<TestGame>(shooter, hud),
             "popupService", popups, "saveService", SaveService.Instance, "uiCamera", uiCamera, "gameCamera", gameCamera,
             "bgmSetup", Build.Make<BackgroundMusicSetup>(new GameObject("Background")), "m_cameraShakeScript", gameCamera.gameObject.AddComponent<CameraShake>());
+    }
+
+    // The services and profile as the Base scene has them, for a scene opened directly (the level editor's too).
+    public static void Services()
+    {
+        if (!Utils.MBSingleton<BaseServiceLoader>.Exists)
+        {
+            var services = new GameObject("Services");
+            Build.Make<LocalNotifications>(Build.Make<EmojiServiceLoader>(services).gameObject);
+            MissionPrefabs.Service(services);
+        }
     }
 }

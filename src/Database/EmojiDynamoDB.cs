@@ -84,14 +84,14 @@ public class PlayerDataContainer
                                     "\"playerid\":\"" + playerId + "\"," +
                                     "\"facebookId\":\"" + playerData.facebookId + "\"," +
                                     "\"playerdata\":" +
-                                    playerDataContainerJsonString.Replace(" ", string.Empty) + "}";
+                                    playerDataContainerJsonString + "}";
         }
         else
         {
             playerdata = "{\"time\":\"" + cur_time + "\"," +
                                     "\"playerid\":\"" + playerId + "\"," +
                                     "\"playerdata\":" +
-                                    playerDataContainerJsonString.Replace(" ", string.Empty) + "}";
+                                    playerDataContainerJsonString + "}";
 
         }
 

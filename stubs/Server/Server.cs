@@ -82,6 +82,11 @@ namespace StandIn
                 string reply = m_api.Handle(path, text, out status);
                 body = Encoding.UTF8.GetBytes(reply ?? "");
             }
+            else if (path == "/")
+            {
+                // A site's front page, which InternetChecker pings: the network is there.
+                status = 200;
+            }
             else if (request.HttpMethod == "GET" && m_contentDir != null)
             {
                 // CDN: the file named by the URL's last segment (TOC.json, or a CDNURL that the TOC lists).

@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.Camera (orthographic screen/world conversion), Ray and Screen (headless engine, see DESIGN.md).
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -8,9 +9,22 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
 
+        private static readonly List<Camera> s_cameras = new List<Camera>();
+
+        public Camera()
+        {
+            s_cameras.Add(this);
+        }
+
+        // The first enabled MainCamera on an active scene object, in scene order (as FindObjectsOfType), without a scene scan.
         public static Camera main
         {
-            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+            get
+            {
+                s_cameras.RemoveAll(c => c == null);
+                return s_cameras.Where(c => c.enabled && c.CompareTag("MainCamera") && c.gameObject.m_inScene && c.gameObject.activeInHierarchy)
+                    .OrderBy(c => Engine.s_objects.IndexOf(c.gameObject)).FirstOrDefault();
+            }
         }
 
         public float aspect

@@ -8,6 +8,7 @@ namespace UnityEngine
         internal GameObject m_gameObject;
         internal bool m_awoken;
         internal bool m_started;
+        internal int m_messages = -1;
 
         public GameObject gameObject
         {

@@ -17,6 +17,7 @@ namespace UnityEngine
         internal static (Scene scene, Action build, AsyncOperation op)? s_pendingLoad;
         internal static Scene s_activeScene;
         private static readonly Dictionary<(Type, string, bool), MethodInfo> s_methods = new Dictionary<(Type, string, bool), MethodInfo>();
+        private static readonly string[] s_frameMessages = { "FixedUpdate", "Update", "LateUpdate", "OnGUI" };
         private static List<GameObject> s_staging;
         private static bool s_prefabMode;
         private static double s_fixedTime;
@@ -147,62 +148,94 @@ namespace UnityEngine
             return due.Select(d => d.obj).ToArray();
         }
 
+        // Only objects with a component awoken since they were last found all started are looked at.
         private static void RunStarts()
-        {
-            foreach (Component c in Live())
-            {
-                if (!c.m_started && c.m_awoken && c.Enabled)
-                {
-                    c.m_started = true;
-                    if (Send(c, "Start", null) is IEnumerator routine && c is MonoBehaviour mb)
-                    {
-                        mb.StartCoroutine(routine);
-                    }
-                }
-            }
-        }
-
-        private static void Broadcast(string message)
-        {
-            foreach (Component c in Live())
-            {
-                if (c.m_started && c.Enabled)
-                {
-                    Send(c, message, null);
-                }
-            }
-        }
-
-        // The components of active scene objects, each checked again just before it is handed out.
-        private static IEnumerable<Component> Live()
         {
             foreach (GameObject go in s_objects.ToArray())
             {
-                foreach (Component c in go.m_components.ToArray())
+                go.m_toStart = go.m_toStart && go.m_components.Exists(c => c.m_awoken && !c.m_started);
+                if (!go.m_toStart)
                 {
-                    if (!c.m_destroyed && go.activeInHierarchy)
+                    continue;
+                }
+                foreach (Component c in Live(go))
+                {
+                    if (!c.m_started && c.m_awoken && c.Enabled)
                     {
-                        yield return c;
+                        c.m_started = true;
+                        if (Send(c, "Start", null) is IEnumerator routine && c is MonoBehaviour mb)
+                        {
+                            mb.StartCoroutine(routine);
+                        }
                     }
                 }
             }
+        }
+
+        // Objects none of whose components has the message are skipped without copying their component lists.
+        private static void Broadcast(string message)
+        {
+            int bit = 1 << Array.IndexOf(s_frameMessages, message);
+            foreach (GameObject go in s_objects.ToArray())
+            {
+                if ((Messages(go) & bit) == 0)
+                {
+                    continue;
+                }
+                foreach (Component c in Live(go))
+                {
+                    if ((Messages(c) & bit) != 0 && c.m_started && c.Enabled)
+                    {
+                        Send(c, message, null);
+                    }
+                }
+            }
+        }
+
+        // The components of an active scene object, each checked again just before it is handed out.
+        private static IEnumerable<Component> Live(GameObject go)
+        {
+            foreach (Component c in go.m_components.ToArray())
+            {
+                if (!c.m_destroyed && go.activeInHierarchy)
+                {
+                    yield return c;
+                }
+            }
+        }
+
+        // Which of the frame messages any component of go has (found again after a component is added).
+        private static int Messages(GameObject go)
+        {
+            if (go.m_messages < 0)
+            {
+                go.m_messages = 0;
+                foreach (Component c in go.m_components)
+                {
+                    go.m_messages |= Messages(c);
+                }
+            }
+            return go.m_messages;
+        }
+
+        // Which of the frame messages the component's class has (bit i for s_frameMessages[i]), found once.
+        private static int Messages(Component c)
+        {
+            if (c.m_messages < 0)
+            {
+                c.m_messages = 0;
+                for (int i = 0; i < s_frameMessages.Length; i++)
+                {
+                    c.m_messages |= Method(c.GetType(), s_frameMessages[i], false) != null ? 1 << i : 0;
+                }
+            }
+            return c.m_messages;
         }
 
         // Calls the method named message (any access, declared anywhere up the class chain), as Unity's messages; exceptions are logged.
         internal static object Send(Object target, string message, object arg)
         {
-            Type type = target.GetType();
-            var key = (type, message, arg != null);
-            if (!s_methods.TryGetValue(key, out MethodInfo method))
-            {
-                for (Type t = type; t != null && method == null; t = t.BaseType)
-                {
-                    MethodInfo[] found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(m => m.Name == message && m.GetParameters().Length <= (arg != null ? 1 : 0)).ToArray();
-                    method = found.FirstOrDefault(m => m.GetParameters().Length == 1) ?? found.FirstOrDefault();
-                }
-                s_methods[key] = method;
-            }
+            MethodInfo method = Method(target.GetType(), message, arg != null);
             if (method == null)
             {
                 return null;
@@ -216,6 +249,22 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return null;
             }
+        }
+
+        private static MethodInfo Method(Type type, string message, bool withArg)
+        {
+            var key = (type, message, withArg);
+            if (!s_methods.TryGetValue(key, out MethodInfo method))
+            {
+                for (Type t = type; t != null && method == null; t = t.BaseType)
+                {
+                    MethodInfo[] found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(m => m.Name == message && m.GetParameters().Length <= (withArg ? 1 : 0)).ToArray();
+                    method = found.FirstOrDefault(m => m.GetParameters().Length == 1) ?? found.FirstOrDefault();
+                }
+                s_methods[key] = method;
+            }
+            return method;
         }
 
         internal static void Created(GameObject go)
@@ -279,6 +328,7 @@ namespace UnityEngine
             if (!c.m_awoken)
             {
                 c.m_awoken = true;
+                c.gameObject.m_toStart = true;
                 Send(c, "Awake", null);
             }
             if (c.Enabled && !c.m_destroyed && c.gameObject.activeInHierarchy)

@@ -13,6 +13,8 @@ namespace UnityEngine
         internal bool m_inScene;
         internal bool m_isPrefab;
         internal bool m_keepOnLoad;
+        internal bool m_toStart;
+        internal int m_messages = -1;
 
         public string tag = "Untagged";
         public int layer;
@@ -71,6 +73,7 @@ namespace UnityEngine
         {
             c.m_gameObject = this;
             m_components.Add(c);
+            m_messages = -1;
         }
 
         public T AddComponent<T>() where T : Component

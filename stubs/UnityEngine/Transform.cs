@@ -134,6 +134,7 @@ namespace UnityEngine
             }
             t.m_gameObject = gameObject;
             gameObject.m_components[0] = t;
+            gameObject.m_messages = -1;
             m_destroyed = true;
         }
 

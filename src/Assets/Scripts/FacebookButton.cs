@@ -268,13 +268,13 @@ public class FacebookButton : MonoBehaviour
         Sony.Analytics.FacebookEvent(Sony.FacebookEffectorEnum.LOGIN, m_placement.ToString(), true);
         
         // Need to wait for Dynamo to merge data before checking prev hasGottenFBIncent
-        m_saveService.CloudSyncCompletedEvent += AwardLoginGift;
+        saveService.CloudSyncCompletedEvent += AwardLoginGift;
     }
 
     private void AwardLoginGift()
     {
         Debug.Log("\n   Now checking to award Facebook incent. This should come AFTER dynamo sync/merge has completed!");
-        m_saveService.CloudSyncCompletedEvent -= AwardLoginGift;
+        saveService.CloudSyncCompletedEvent -= AwardLoginGift;
 
         if(isAwardingIncent && !saveService.playerData.hasReceivedFbConnectIncent)
         {

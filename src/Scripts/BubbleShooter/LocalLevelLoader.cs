@@ -9,6 +9,9 @@ namespace QuameVio.BubbleShooter
 	{
 		public static void Save<T>(string fileNameWithExt, T levelData, string saveDirectoryPath, bool isFullPath = false)
 		{
+			string directory = isFullPath ? saveDirectoryPath : Application.dataPath + saveDirectoryPath;
+			Directory.CreateDirectory(directory);
+			File.WriteAllText(Path.Combine(directory, fileNameWithExt), SerializationHelpers.SerializeToContent<T, JsonNetSerializer>(levelData));
 		}
 
 	    public static T LoadFromResources<T>(string fileNameNoExt, string resourcesLoadPath) where T : class

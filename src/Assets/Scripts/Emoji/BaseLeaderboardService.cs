@@ -213,7 +213,7 @@ namespace QuameVio.Emoji
             {
                 diff += 7;
             }
-            if(dt.Day >= 7)
+            if(diff > 0)
             {
                 diff -= 7;
             }

@@ -24,6 +24,8 @@ namespace QuameVio.Emoji
                 {
                     TextAsset file = Resources.Load<TextAsset>(ITEMS_FILE);
                     s_items = file != null ? JsonConvert.DeserializeObject<List<ItemData>>(file.text) : new List<ItemData>();
+                    // Each item's art (the pack shown by the success popup) is the prefab of its name under Items/.
+                    s_items.ForEach(i => i.prefab = Resources.Load<GameObject>("Items/" + i.name));
                 }
                 return s_items;
             }

@@ -130,7 +130,7 @@ public class PlaceHolderBubble : MonoBehaviour, IBubble, IPoolable, IHandleOnOff
 
 	public virtual int layer{
 		get{
-			return m_layer;
+			return bubblePrefab != null ? bubblePrefab.GetComponent<IBubble>().layer : m_layer;
 		}
 		protected set {
 			m_layer = value;

@@ -661,7 +661,8 @@ namespace QuameVio.BubbleShooter.LevelEditor{
 
 
 		public bool SaveAs() {
-			return false;
+			var path = UnityEditor.EditorUtility.SaveFilePanel ("Save level", Application.dataPath + levelDataDirectoryPath, fileNameWithoutExt, fileExt);
+			return !String.IsNullOrEmpty (path) && Save (Path.GetFileNameWithoutExtension (path) + "." + fileExt);
 		}
 
 		public bool Save() {
@@ -737,6 +738,9 @@ namespace QuameVio.BubbleShooter.LevelEditor{
 		}
 		
 		private void OnLoadButtonClicked() {
+			var path = UnityEditor.EditorUtility.OpenFilePanel ("Load level", Application.dataPath + levelDataDirectoryPath, fileExt);
+			if (!String.IsNullOrEmpty (path))
+				Load (path);
 		}
 		
 		private void OnNewButtonClicked() {

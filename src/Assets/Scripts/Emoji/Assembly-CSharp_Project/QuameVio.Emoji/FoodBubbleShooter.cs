@@ -1031,6 +1031,7 @@ namespace QuameVio.Emoji
                 bubble.ActivateEvent -= this.OnBubbleActivated;
             }
             SetupEmojiBubble(bubble);
+            this.SetupLaternDrainAndFill(bubble);
 
             if(!this.popEffectsArePreloaded && (bubble as PacColoredBubble) != null)
             {

@@ -109,7 +109,7 @@ namespace QuameVio.BubbleShooter
 
 	    private void SetSequence()
 	    {
-		    colorSequence = new List<BubbleColorMask>(board.levelBubbleColors);
+		    colorSequence = new List<BubbleColorMask>(board.levelBubbleColors.Length > 0 ? board.levelBubbleColors : cachedBubbleColorsOnBoard);
 		    for (int i = 0; i < colorSequence.Count; i++)
 		    {
 			    var temp = colorSequence[i];

@@ -8,15 +8,29 @@ namespace QuameVio.Frameworks.Localization
 {
     public static class Localization
     {
-        private static Dictionary<string, string> s_texts = new Dictionary<string, string>();
+        private static Dictionary<string, string> s_texts;
         private static string s_language = "English";
+
+        // The texts of the language that ships with the game (Resources/Localization/<language>), then any server file's.
+        private static Dictionary<string, string> Texts
+        {
+            get
+            {
+                if (s_texts == null)
+                {
+                    TextAsset file = Resources.Load<TextAsset>("Localization/" + s_language);
+                    s_texts = file != null ? JsonConvert.DeserializeObject<Dictionary<string, string>>(file.text) : new Dictionary<string, string>();
+                }
+                return s_texts;
+            }
+        }
 
         public static event Action LanguageChangeEvent;
 
         public static string GetText(string key)
         {
             string text;
-            if (key != null && s_texts.TryGetValue(key, out text))
+            if (key != null && Texts.TryGetValue(key, out text))
             {
                 return text;
             }
@@ -48,7 +62,7 @@ namespace QuameVio.Frameworks.Localization
             Dictionary<string, string> texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(fullLocalPath));
             foreach (KeyValuePair<string, string> pair in texts)
             {
-                s_texts[pair.Key] = pair.Value;
+                Texts[pair.Key] = pair.Value;
             }
             if (LanguageChangeEvent != null)
             {

@@ -100,6 +100,9 @@ namespace QuameVio.Emoji
         }
         private void UpdateListing(bool success, List<LeaderboardData> group)
         {
+            if (!success || group == null || m_slotItems.Count == 0) return;
+            group = new List<LeaderboardData>(group);
+            while (group.Count < m_leaderCount) group.Add(LeaderboardData.GetInstance(string.Empty, string.Empty, group.Count, string.Empty, 0));
             bool needsAnimation = false;
             int playerRank = 0;
             Vector3[] itemPos = new Vector3[m_leaderCount];
