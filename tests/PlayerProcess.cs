@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -6,6 +7,15 @@ using System.IO;
 public sealed class PlayerProcess : IDisposable
 {
     public readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+    public readonly Dictionary<string, string> environment = new Dictionary<string, string>();
+
+    // Writes a file (the profile playerData.json, facebook.json, ...) into the player's data folder.
+    public PlayerProcess Write(string name, string text)
+    {
+        Directory.CreateDirectory(dataDir);
+        File.WriteAllText(Path.Combine(dataDir, name), text);
+        return this;
+    }
 
     public string Run(string script, params string[] args)
     {
@@ -14,6 +24,10 @@ public sealed class PlayerProcess : IDisposable
         Array.ForEach(args, start.ArgumentList.Add);
         start.Environment["PLAYER_DATA_DIR"] = dataDir;
         start.Environment["PLAYER_SEED"] = "1";
+        foreach (var pair in environment)
+        {
+            start.Environment[pair.Key] = pair.Value;
+        }
         using Process player = Process.Start(start);
         player.ErrorDataReceived += (sender, e) => { };
         player.BeginErrorReadLine();

@@ -70,6 +70,11 @@ public static class EditorPrefabs
         {
             Brush(Child(name, obstacles), type, icons, "bubbleType", bubbleType);
         }
+        // Every other special bubble of the database gets a plain brush named after its prefab (RocketBubbleBrush...).
+        foreach (var (id, prefab) in Prefabs(db).Where(p => p.Key > 5 && !obstacleBrushes.Any(b => b.Item3 == p.Key)))
+        {
+            Brush(Child(prefab.name + "Brush", obstacles), typeof(BubblePaintable), icons, "bubbleType", id);
+        }
         // The random brushes R1-R15 are siblings (LevelEditor pairs them with the level's randomizers in order); each holds
         // its weight fields, its once/each button and its two complement brushes.
         Transform randoms = Child("RandomBrushes", Tab(editor, "randoms", canvas, false));
@@ -243,8 +248,12 @@ public static class EditorPrefabs
     // The bubble type whose prefab in the database is of exactly that class, or 0.
     private static int TypeOf(BubbleDatabase db, Type bubble)
     {
-        var prefabs = (Dictionary<int, GameObject>)typeof(BubbleDatabase).GetField("m_bubblePrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(db);
-        return prefabs.FirstOrDefault(p => p.Value.GetComponent(bubble)?.GetType() == bubble).Key;
+        return Prefabs(db).FirstOrDefault(p => p.Value.GetComponent(bubble)?.GetType() == bubble).Key;
+    }
+
+    private static Dictionary<int, GameObject> Prefabs(BubbleDatabase db)
+    {
+        return (Dictionary<int, GameObject>)typeof(BubbleDatabase).GetField("m_bubblePrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(db);
     }
 
     // An enum's names in the order they are declared, as a designer lists them in a dropdown.

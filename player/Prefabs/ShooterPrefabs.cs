@@ -61,7 +61,10 @@ public static class ShooterPrefabs
     {
         GameObject dot = Poolable<AimLineCircle>("AimLineCircle", typeof(SpriteRenderer));
         GameObject fallOff = PopEffect("FallOffEffect", true);
-        HiFiveSuperAimLine superAim = Engine.Prefab(() => Build.Make<HiFiveSuperAimLine>(new GameObject("HiFiveSuperAimLine"), "m_emptySpot", Art("EmptySpot"), "m_filledSpot", Art("FilledSpot")));
+        GameObject empty = Art("EmptySpot"), filled = Art("FilledSpot");
+        HiFiveSuperAimLine superAim = Engine.Prefab(() => Build.Make<HiFiveSuperAimLine>(new GameObject("HiFiveSuperAimLine"), "m_emptySpot", empty, "m_filledSpot", filled));
+        GeneSuperAimLine geneAim = Engine.Prefab(() => Build.Make<GeneSuperAimLine>(new GameObject("GeneSuperAimLine"), "m_emptySpot", empty, "m_filledSpot", filled));
+        JailBreakSuperAimLine jailAim = Engine.Prefab(() => Build.Make<JailBreakSuperAimLine>(new GameObject("JailBreakSuperAimLine"), "m_emptySpot", empty, "m_filledSpot", filled));
         return Engine.Prefab(() =>
         {
             var go = new GameObject("BubbleLauncher") { layer = QueueLayer };
@@ -85,7 +88,7 @@ public static class ShooterPrefabs
             {
                 triggers[i] = Build.Make<AnimatorOneShotAnimation>(Child(new[] { "Intro", "Swap", "NewBubble" }[i] + "Animation", go.transform, Vector3.zero).gameObject);
             }
-            return Build.Make<PacBubbleLauncher>(go, "aimLine", aimLine, "m_extraTapDeadZone", swapArea, "m_oneShotAnimationTriggers", triggers, "m_hiFiveAimLine", superAim,
+            return Build.Make<PacBubbleLauncher>(go, "aimLine", aimLine, "m_extraTapDeadZone", swapArea, "m_oneShotAnimationTriggers", triggers, "m_hiFiveAimLine", superAim, "m_geneAimLine", geneAim, "m_jailBreakAimLine", jailAim,
                 "pachinkoZones", new Collider2D[] { Box(zone, 0, new Vector2(20f, 2f), Vector2.zero, true) });
         });
     }

@@ -389,7 +389,7 @@ namespace QuameVio.BubbleShooter
                     result = new GridPosition(gridPosition.col + 1, gridPosition.row + 1);
                 }
             }
-            else if (direction == HexDirection.topRight)
+            else if (direction == HexDirection.topLeft)
             {
                 if (gridPosition.row % 2 == 0)
                 {
@@ -411,7 +411,7 @@ namespace QuameVio.BubbleShooter
                     result = new GridPosition(gridPosition.col, gridPosition.row + 1);
                 }
             }
-            else // topLeft
+            else // topRight
             {
                 if (gridPosition.row % 2 == 0)
                 {
