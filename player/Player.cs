@@ -207,7 +207,7 @@ public static class Player
         return s.ToString();
     }
 
-    // The board, one line a row (top first), one letter a cell: the colour's initial, or a short type code.
+    // The board, one line a row (top first), one letter a cell (its top layer): the colour's initial, or a short type code.
     public static string BoardText()
     {
         BubbleShooter shooter = BubbleShooter.instance;
@@ -234,7 +234,7 @@ public static class Player
             s.Append(row.ToString().PadLeft(4)).Append(row % 2 == 1 ? " |  " : " | ");
             for (int col = 0; col < board.colCount; col++)
             {
-                s.Append(Cell(board.GetCell(col, row))).Append(' ');
+                s.Append(Cell(Top(board, col, row))).Append(' ');
             }
             s.AppendLine();
         }
@@ -252,7 +252,7 @@ public static class Player
             s.Append(row.ToString().PadLeft(4)).Append(row % 2 == 1 ? " |  " : " | ");
             for (int col = 0; col < board.colCount - row % 2; col++)
             {
-                IBubble bubble = board.GetCell(col, row);
+                IBubble bubble = Top(board, col, row);
                 bool random = bubble is ColoredBubble c && c && c.isRandomizable && c.bubbleColorMask == BubbleColorMask.none;
                 s.Append(random ? 'R' : Cell(bubble)).Append(' ');
             }
@@ -270,6 +270,12 @@ public static class Player
         }
         float y = board.bubbleContainer.position.y + board.GetPositionOnBoard(0, row).y;
         return Math.Abs(y - camera.transform.position.y) <= camera.orthographicSize + board.cellRadius;
+    }
+
+    // The bubble on the highest layer of a cell (a lock or an overlay covers the bubble under it).
+    private static IBubble Top(Board board, int col, int row)
+    {
+        return board.GetCells(col, row)?.Where(b => (b as Object) != null).OrderBy(b => b.layer).LastOrDefault();
     }
 
     private static char Cell(IBubble bubble)

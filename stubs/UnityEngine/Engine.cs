@@ -18,8 +18,6 @@ namespace UnityEngine
         internal static Scene s_activeScene;
         private static readonly Dictionary<(Type, string, bool), MethodInfo> s_methods = new Dictionary<(Type, string, bool), MethodInfo>();
         private static readonly string[] s_frameMessages = { "FixedUpdate", "Update", "LateUpdate", "OnGUI" };
-        private static readonly List<GameObject> s_pass = new List<GameObject>();
-        private static readonly List<Component> s_passComponents = new List<Component>();
         private static List<GameObject> s_staging;
         private static bool s_prefabMode;
         private static double s_fixedTime;
@@ -153,7 +151,7 @@ namespace UnityEngine
         // Only objects with a component awoken since they were last found all started are looked at.
         private static void RunStarts()
         {
-            foreach (GameObject go in Pass())
+            foreach (GameObject go in s_objects.ToArray())
             {
                 go.m_toStart = go.m_toStart && go.m_components.Exists(c => c.m_awoken && !c.m_started);
                 if (!go.m_toStart)
@@ -178,7 +176,7 @@ namespace UnityEngine
         private static void Broadcast(string message)
         {
             int bit = 1 << Array.IndexOf(s_frameMessages, message);
-            foreach (GameObject go in Pass())
+            foreach (GameObject go in s_objects.ToArray())
             {
                 if ((Messages(go) & bit) == 0)
                 {
@@ -194,20 +192,10 @@ namespace UnityEngine
             }
         }
 
-        // The scene objects as a pass starts; passes never nest, so one list is reused.
-        private static List<GameObject> Pass()
-        {
-            s_pass.Clear();
-            s_pass.AddRange(s_objects);
-            return s_pass;
-        }
-
-        // The components of an active scene object as it is reached, each checked again just before it is handed out.
+        // The components of an active scene object, each checked again just before it is handed out.
         private static IEnumerable<Component> Live(GameObject go)
         {
-            s_passComponents.Clear();
-            s_passComponents.AddRange(go.m_components);
-            foreach (Component c in s_passComponents)
+            foreach (Component c in go.m_components.ToArray())
             {
                 if (!c.m_destroyed && go.activeInHierarchy)
                 {

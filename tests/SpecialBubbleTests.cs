@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+public class SpecialBubbleTests
+{
+    private const string Play = "key P; wait 3; tap Key1; tap Key8; tap CloseButton; wait 3; board; ";
+    private static readonly string Levels = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "PlaceholderLevelData");
+
+    // A level file as the editor saves it: rows of cells, each a colour letter (b r g y p v), a bubble type id, or '.'.
+    private static string LevelFile(params string[] rows)
+    {
+        var bubbles = new List<string>();
+        string colors = ".brgypv";
+        for (int row = 0; row < rows.Length; row++)
+        {
+            string[] cells = rows[row].Split(' ');
+            for (int col = 0; col < cells.Length; col++)
+            {
+                int color = colors.IndexOf(cells[col][0]);
+                if (cells[col] != ".")
+                {
+                    string data = color > 0 ? $"{{\\\"col\\\":{col},\\\"row\\\":{row},\\\"colorMask\\\":{1 << (color - 1)}}}" : $"{{\\\"col\\\":{col},\\\"row\\\":{row}}}";
+                    bubbles.Add($"{{\"bubbleType\":{(color > 0 ? "1" : cells[col])},\"bubbleData\":\"{data}\"}}");
+                }
+            }
+        }
+        string path = Path.Combine(Levels, "test_" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(path, "{\"levelSettings\":{\"startingBubbles\":[],\"colorWeights\":[{\"color\":0,\"weight\":1},{\"color\":1,\"weight\":1},"
+            + "{\"color\":2,\"weight\":1},{\"color\":4,\"weight\":1},{\"color\":8,\"weight\":1},{\"color\":16,\"weight\":1},{\"color\":32,\"weight\":1}],"
+            + $"\"bubbleCount\":30}},\"version\":\"0.0.2\",\"rowCount\":{rows.Length},\"bubbles\":[{string.Join(",", bubbles)}]}}");
+        return path;
+    }
+
+    private static string TestPlay(string level, string shots)
+    {
+        using var player = new PlayerProcess();
+        try
+        {
+            return player.Run($"file {level}; tap LoadButton; " + Play + shots, "--scene", "LevelEditor");
+        }
+        finally
+        {
+            File.Delete(level);
+        }
+    }
+
+    [Fact]
+    public void RocketClearsItsColumn()
+    {
+        string output = TestPlay(LevelFile(". . . . y y y", ". . . . g g", ". . . . b 15 b"), "shoot 0.5 5.7; wait 3; board");
+
+        Assert.Contains("queue b g y g g\n   0 | . . . . y y y", output);
+        Assert.Contains("   2 | . . . . b R b", output);
+        Assert.EndsWith("score 425, shots 99, queue g y g g\n   0 | . . . . y . y . . . . \n", output);
+    }
+
+    [Fact]
+    public void MorphChangesColourAtEachTurnEnd()
+    {
+        string output = TestPlay(LevelFile("g b g b g b g b g b g", "y p y p y p y p y p", "b v b 25 b v b 27 b v b"),
+            "shoot 0.5 5.7; wait 3; board; shoot -3 5.7; wait 3; board");
+        string[] boards = output.Split("score ");
+
+        Assert.Contains("   2 | b v b V b v b v b v b", boards[1]);
+        Assert.Contains("   2 | b v b V b v b b b v b", boards[2]);
+        Assert.Contains("   2 | b v b V b v b g b v b", boards[3]);
+    }
+
+    [Fact]
+    public void EmojiBubbleIsCollected()
+    {
+        string output = TestPlay(LevelFile(". . . . y 80 y"), "screen; shoot 0.5 7.43; wait 3; board; screen");
+
+        Assert.Contains("   0 | . . . . y E y", output);
+        Assert.Contains("text EmojiText: 0", output);
+        Assert.Contains("   0 | . . . . y . y", output);
+        Assert.Contains("text EmojiText: 1", output);
+    }
+
+    [Fact]
+    public void FullSuperMeterPutsTheSuperInTheQueueAndItsShotClearsItsPattern()
+    {
+        using var player = new PlayerProcess();
+        string output = player.Run("wait 2; tap Key1; tap Key8; tap CloseButton; wait 1; tap StartButton; wait 3; tap PlayGameButton; wait 1; "
+            + "tap ConfirmButton; wait 6; shoot -4 0; wait 2; shoot 0.2 0; wait 5; shoot 3.6 0; wait 5; board; shoot -2 0; wait 3; board");
+        string[] boards = output.Split("score ");
+
+        Assert.Contains("queue S r y y v v", boards[1]);
+        Assert.Contains(" 999 |  r r r r . .", boards[1]);
+        Assert.Contains(" 999 |  r r . . .", boards[2]);
+    }
+}
