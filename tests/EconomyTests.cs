@@ -9,12 +9,13 @@ public class EconomyTests
     {
         using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"playerLevel\":2,\"completedMissions\":1,\"gems\":100}");
         string[] maps = player.Run(Map + "screen; tap Mission1Swap; wait 4; screen; tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; "
-            + "shoot 2 0; wait 75; tap ConfirmButton; wait 3; screen; wait 5; screen").Split("scene: ");
+            + "shoot -4 0; wait 2; shoot -3 0; wait 2; shoot -4.5 0; wait 2; shoot 4 0; wait 2; key Space; wait 1; key Space; wait 1; key Space; wait 1; "
+            + "shoot 0 0; wait 63; tap ConfirmButton; wait 3; screen; wait 5; screen").Split("scene: ");
 
         Assert.Contains("Mission1Text: Use your super 1 times", maps[1]);
         Assert.Contains("PlayerGems: 70", maps[2]);
         Assert.Contains("Mission2Text: Score 1500 points in one game", maps[2]);
-        Assert.Contains("Mission1Count: 1925/1500", maps[3]);
+        Assert.Contains("Mission1Count: 5000/1500", maps[3]);
         Assert.Contains("UnlockText: Score bonus x1.15", maps[4]);
         Assert.Contains("LevelText: LV.3", maps[4]);
     }

@@ -10,7 +10,7 @@ public class LevelEditorTests
     {
         string name = "test_" + Guid.NewGuid().ToString("N");
         string file = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "PlaceholderLevelData", name + ".txt");
-        using var player = new PlayerProcess();
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18}");
         try
         {
             string output = player.Run("tap RedBrush; tap BlueBrush right; touch -5 8.3; drag -4 8.3; drag -3 8.3; release; "
@@ -19,7 +19,7 @@ public class LevelEditorTests
                 + "tap PlusTwoRowsBrush; touch -4.5 7.43; release; board; tap MinusTwoRowsBrush; touch -4.5 7.43; release; tap TrimButton; "
                 + "tap TuningTab; type BlueWeight 3; type StarScore2 2500; type ShotCount 25; type R1Blue 5; "
                 + $"file {file}; tap SaveAsButton; board; tap NewButton; board; file {file}; tap LoadButton; board; screen; "
-                + "key P; wait 3; tap Key1; tap Key8; tap CloseButton; wait 3; board; shoot -4 8; wait 2; board", "--scene", "LevelEditor");
+                + "key P; wait 6; board; shoot -4 8; wait 2; board", "--scene", "LevelEditor");
             string[] boards = output.Split("level ");
 
             Assert.Contains("rows 10, shots 30\n   0 | r r . .", boards[1]);

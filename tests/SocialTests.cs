@@ -29,13 +29,14 @@ public class SocialTests
         string data = Path.GetTempFileName();
         File.WriteAllText(data, "{\"scores\":{\"" + week + "\":{\"p-ann\":{\"idPlayer\":\"p-ann\",\"facebookid\":\"f1\",\"playerName\":\"\","
             + "\"lastUpdatedOn\":\"2026-01-01T00:00:00Z\",\"score\":700,\"previousScore\":0,\"accountLevel\":3}}}}");
-        using var player = new PlayerProcess().Write("facebook.json", "{\"loggedIn\":true," + Me.Substring(1) + ",\"friends\":{\"f1\":\"Ann Lee\"}}");
+        using var player = new PlayerProcess().Write("facebook.json", "{\"loggedIn\":true," + Me.Substring(1) + ",\"friends\":{\"f1\":\"Ann Lee\"}}")
+            .Write("playerData.json", "{\"playerAge\":18,\"playerId\":\"p-me\"}");
         player.environment["PLAYER_SERVER_DATA"] = data;
-        string output = player.Run("wait 2; tap Key1; tap Key8; tap CloseButton; wait 6; shoot -4 0; wait 72; tap ConfirmButton; wait 5; "
+        string output = player.Run("wait 6; shoot -4 0; wait 72; tap ConfirmButton; wait 5; "
             + "tap LeaderBoardButton; wait 2; screen", "--scene", "Gameplay");
         File.Delete(data);
 
-        Assert.Contains("text Rank: 1\ntext Score: 925", output);
+        Assert.Contains("text Rank: 1\ntext Score: 7925", output);
         Assert.Contains("text Rank: 2\ntext PlayerName: Ann, L\ntext Score: 700", output);
     }
 

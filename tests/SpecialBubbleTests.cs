@@ -5,7 +5,7 @@ using Xunit;
 
 public class SpecialBubbleTests
 {
-    private const string Play = "key P; wait 3; tap Key1; tap Key8; tap CloseButton; wait 3; board; ";
+    private const string Play = "key P; wait 6; board; ";
     private static readonly string Levels = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "PlaceholderLevelData");
 
     // A level file as the editor saves it: rows of cells, each a colour letter (b r g y p v), a bubble type id, or '.'.
@@ -35,7 +35,7 @@ public class SpecialBubbleTests
 
     private static string TestPlay(string level, string shots)
     {
-        using var player = new PlayerProcess();
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18}");
         try
         {
             return player.Run($"file {level}; tap LoadButton; " + Play + shots, "--scene", "LevelEditor");
@@ -51,9 +51,9 @@ public class SpecialBubbleTests
     {
         string output = TestPlay(LevelFile(". . . . y y y", ". . . . g g", ". . . . b 15 b"), "shoot 0.5 5.7; wait 3; board");
 
-        Assert.Contains("queue b g y g g\n   0 | . . . . y y y", output);
+        Assert.Contains("queue g g y b g\n   0 | . . . . y y y", output);
         Assert.Contains("   2 | . . . . b R b", output);
-        Assert.EndsWith("score 425, shots 99, queue g y g g\n   0 | . . . . y . y . . . . \n", output);
+        Assert.EndsWith("score 900, shots 99, queue g y b g\n   0 | . . . . y . y . . . . \n", output);
     }
 
     [Fact]
@@ -63,9 +63,9 @@ public class SpecialBubbleTests
             "shoot 0.5 5.7; wait 3; board; shoot -3 5.7; wait 3; board");
         string[] boards = output.Split("score ");
 
-        Assert.Contains("   2 | b v b V b v b v b v b", boards[1]);
+        Assert.Contains("   2 | b v b V b v b y b v b", boards[1]);
         Assert.Contains("   2 | b v b V b v b b b v b", boards[2]);
-        Assert.Contains("   2 | b v b V b v b g b v b", boards[3]);
+        Assert.Contains("   2 | b v b V b v b v b v b", boards[3]);
     }
 
     [Fact]
@@ -82,13 +82,15 @@ public class SpecialBubbleTests
     [Fact]
     public void FullSuperMeterPutsTheSuperInTheQueueAndItsShotClearsItsPattern()
     {
-        using var player = new PlayerProcess();
-        string output = player.Run("wait 2; tap Key1; tap Key8; tap CloseButton; wait 1; tap StartButton; wait 3; tap PlayGameButton; wait 1; "
-            + "tap ConfirmButton; wait 6; shoot -4 0; wait 2; shoot 0.2 0; wait 5; shoot 3.6 0; wait 5; board; shoot -2 0; wait 3; board");
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":2,\"playerAge\":18}");
+        string output = player.Run("wait 2; tap StartButton; wait 3; tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; "
+            + "shoot -4 0; wait 2; shoot -3 0; wait 2; shoot -4.5 0; wait 2; shoot 4 0; wait 2; key Space; wait 1; key Space; wait 1; key Space; wait 1; "
+            + "shoot 0 0; wait 3; shoot -1 0; wait 3; shoot 1 0; wait 3; shoot 2 0; wait 3; shoot -2 0; wait 3; key Space; wait 1; shoot 0 0; wait 3; board; shoot 1 0; wait 3; board");
         string[] boards = output.Split("score ");
 
-        Assert.Contains("queue S r y y v v", boards[1]);
-        Assert.Contains(" 999 |  r r r r . .", boards[1]);
-        Assert.Contains(" 999 |  r r . . .", boards[2]);
+        Assert.Contains("queue S y b r g b", boards[1]);
+        Assert.Contains(" 998 | b b g g b b b . . . .", boards[1]);
+        Assert.Contains(" 998 | b b g g b . . . . . .", boards[2]);
+        Assert.Contains(" 999 |  g g . . . . . . . . .", boards[2]);
     }
 }

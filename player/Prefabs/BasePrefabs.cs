@@ -15,13 +15,14 @@ public static class BasePrefabs
 
     public static void Register()
     {
-        Engine.RegisterResource("Screens/TitleScreen", Engine.Prefab(() => SocialPrefabs.Title(Build.Object("TitleScreen", null, typeof(TitleController)))));
+        Engine.RegisterResource("Screens/TitleScreen", Engine.Prefab(() => FtuePrefabs.Title(SocialPrefabs.Title(Build.Object("TitleScreen", null, typeof(TitleController))))));
         Engine.RegisterResource("Screens/World1Screen", Engine.Prefab(WorldScreen));
         Engine.RegisterResource("Screens/CollectionScreen", Engine.Prefab(CollectionPrefabs.Screen));
         StorePrefabs.Register();
         CollectionPrefabs.Register();
         Engine.RegisterResource("Loading/LoadingScreen", Engine.Prefab(LoadingScreen));
         DimPopup = Engine.Prefab(() => Popup(typeof(AnimatorPopup), "DimPopup", null).gameObject);
+        SoundPrefabs.Register();
         s_popups = null;
     }
 
@@ -39,6 +40,7 @@ public static class BasePrefabs
                     s_popups.Add(new PopupConfig { key = round.key, popupPrefab = round.popupPrefab, destroyOnHide = round.destroyOnHide, cache = false });
                 }
             }
+            s_popups.ForEach(c => SoundPrefabs.Add(c.popupPrefab));
         }
         return s_popups;
     }

@@ -9,8 +9,9 @@ using UnityEngine.UI;
 
 public static class HudPrefabs
 {
-    // The GameplayHUD prefab (timer, score, score meter, frenzy and super meters, pause button) that ActualGame instantiates.
-    public static BaseGameplayHUD GameplayHud()
+    // The GameplayHUD prefab (timer, score, score meter, frenzy and super meters, pause button) that ActualGame instantiates;
+    // type: the HUD class (a mode's, GameplayHUDFood by default).
+    public static BaseGameplayHUD GameplayHud(Type type = null)
     {
         GameObject countdown = Banner("Countdown", null);
         GameObject timesUp = Banner("TimesUp", "Time's up!");
@@ -18,7 +19,7 @@ public static class HudPrefabs
         return Engine.Prefab(() =>
         {
             GameObject go = Build.Object("GameplayHUD", null);
-            var hud = go.AddComponent<GameplayHUDFood>();
+            var hud = (GameplayHUDCommon)go.AddComponent(type ?? typeof(GameplayHUDFood));
             Build.Set(hud, "m_frenzyMeter", Build.Object("FrenzyMeter", go.transform, typeof(FrenzyMeter)).GetComponent<FrenzyMeter>());
             Build.Set(hud, "m_superImages", Array.ConvertAll(new[] { "Chomp", "ChompFill", "Split", "SplitFill", "Bounce", "BounceFill" }, n => new Sprite { name = n }));
             Build.Set(hud, "m_superEffectReadySuperTypes", new[] { Effect(go, "ChompReady"), Effect(go, "SplitReady"), Effect(go, "BounceReady") });
@@ -26,6 +27,9 @@ public static class HudPrefabs
             Build.Set(hud, "m_timesUpPrefab", timesUp);
             Build.Set(hud, "m_bonusModePrefab", bonusMode);
             Build.Fill(hud);
+            // The super button's click (Inspector) activates a full super; the HUD clicks it itself when the meter fills.
+            Build.Make<ClickCall>(Array.Find(go.GetComponentsInChildren<Button>(true), b => b.name == "SuperButton").gameObject, "target", hud, "method", "HandleSuperChompClick");
+            SoundPrefabs.Add(go);
             Score(go, "ScoreText");
             ScoreMeter(go);
             return (BaseGameplayHUD)hud;

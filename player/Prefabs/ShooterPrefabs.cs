@@ -21,14 +21,16 @@ public static class ShooterPrefabs
         return Engine.Prefab(() => Build.Make<T>(new GameObject(typeof(T).Name), "bubbleShooterPrefab", shooter, "hudPrefab", hud));
     }
 
-    public static FoodBubbleShooter FoodShooter(BubbleDatabase database)
+    // type: the shooter class (a mode's, FoodBubbleShooter by default); boardType: the board class.
+    public static FoodBubbleShooter FoodShooter(BubbleDatabase database, Type type = null, Type boardType = null)
     {
-        Board board = Board();
+        Board board = Board(boardType);
         PacBubbleLauncher launcher = Launcher(database);
         var scoreTexts = new List<GameObject> { ScoreText("ScoreText"), ScoreText("FrenzyScoreText") };
         return Engine.Prefab(() =>
         {
-            var go = new GameObject("FoodBubbleShooter");
+            var go = new GameObject((type ?? typeof(FoodBubbleShooter)).Name);
+            go.AddComponent(type ?? typeof(FoodBubbleShooter));
             return Build.Make<FoodBubbleShooter>(go, "bubbleDatabase", database, "boardPrefab", board, "bubbleLauncherPrefab", launcher,
                 "scoreTextEffectPrefabs", scoreTexts, "introScroll", go.AddComponent<BubbleShooterScrollIntroAnimation>(),
                 "m_emojiHiFiveCharacterPrefab", Character("HiFive"), "m_emojiGeneCharacterPrefab", Character("Gene"),
@@ -38,7 +40,7 @@ public static class ShooterPrefabs
     }
 
     // The board with its scrolling bubble container, the ceiling that stops shots and the side walls they bounce off.
-    public static Board Board()
+    public static Board Board(Type type = null)
     {
         return Engine.Prefab(() =>
         {
@@ -49,6 +51,7 @@ public static class ShooterPrefabs
             Box(ceiling.gameObject, CeilingLayer, new Vector2(11f, 1f), new Vector2(0f, 1f));
             Box(Child("LeftWall", go.transform, new Vector3(-0.5f, -BoardTop, 0f)).gameObject, WallLayer, new Vector2(1f, 40f), Vector2.zero);
             Box(Child("RightWall", go.transform, new Vector3(11.5f, -BoardTop, 0f)).gameObject, WallLayer, new Vector2(1f, 40f), Vector2.zero);
+            go.AddComponent(type ?? typeof(Board));
             Board board = Build.Make<Board>(go, "bubbleContainer", container, "ceiling", ceiling);
             Build.Make<BoardOnScreenDetector>(go, "board", board);
             return board;
@@ -56,7 +59,7 @@ public static class ShooterPrefabs
     }
 
     // The launcher: its queue (slots, and a box to tap for a swap, where a tap does not shoot), fireworks, aim line,
-    // and the zone under the screen where dropped bubbles end.
+    // and the pachinko under it where dropped bubbles end (ModePrefabs).
     private static PacBubbleLauncher Launcher(BubbleDatabase database)
     {
         GameObject dot = Poolable<AimLineCircle>("AimLineCircle", typeof(SpriteRenderer));
@@ -81,15 +84,15 @@ public static class ShooterPrefabs
             GameObject aim = Child("AimLine", go.transform, Vector3.zero).gameObject;
             NormalAimLine dots = Build.Make<NormalAimLine>(aim, "circlePrefab", dot);
             AimLine aimLine = Build.Make<AimLine>(aim, "normalAimLine", dots, "m_colorPairsArray", AimColors());
-            GameObject zone = Child("PachinkoZone", go.transform, new Vector3(0f, -5f, 0f)).gameObject;
-            Build.Make<PachinkoZone>(zone, "m_effectToSpawn", fallOff);
+            Build.Make<BubbleWinAnimationConnection>(go);
             var triggers = new AnimatorOneShotAnimation[3];
             for (int i = 0; i < triggers.Length; i++)
             {
                 triggers[i] = Build.Make<AnimatorOneShotAnimation>(Child(new[] { "Intro", "Swap", "NewBubble" }[i] + "Animation", go.transform, Vector3.zero).gameObject);
             }
+            SoundPrefabs.Add(go);
             return Build.Make<PacBubbleLauncher>(go, "aimLine", aimLine, "m_extraTapDeadZone", swapArea, "m_oneShotAnimationTriggers", triggers, "m_hiFiveAimLine", superAim, "m_geneAimLine", geneAim, "m_jailBreakAimLine", jailAim,
-                "pachinkoZones", new Collider2D[] { Box(zone, 0, new Vector2(20f, 2f), Vector2.zero, true) });
+                "pachinkoZones", ModePrefabs.Pachinko(go, fallOff));
         });
     }
 

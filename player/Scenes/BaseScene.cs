@@ -16,12 +16,10 @@ public static class BaseScene
         Build.Make<GameConstants>(new GameObject("GameConstants"));
         SocialPrefabs.Services();
         SaveService save = Build.Make<SaveService>(new GameObject("SaveService"));
-        Build.Make<AudioManager>(new GameObject("AudioManager"));
+        SoundPrefabs.Manager();
         Camera camera = Build.Make<Camera>(new GameObject("MainCamera") { tag = "MainCamera" });
         Build.Make<EventSystem>(new GameObject("EventSystem"));
-        var ftue = new GameObject("FTUEManager");
-        var scrim = Build.Make<TargetingScrim>(Child("Scrim", ftue));
-        Build.Make<FTUEManager>(ftue, "m_scrim", scrim, "m_FTUEDatabase", ScriptableObject.CreateInstance<FTUEDatabase>());
+        FtuePrefabs.Manager();
         var timer = Build.Make<HeartReplenishTimer>(new GameObject("HeartReplenishTimer"));
         var popups = Build.Make<PopupService>(new GameObject("PopupService"), "popupConfigList", Popups(), "dimPopupPrefab", DimPopup);
         var loader = new GameObject("ScreenLoader");
@@ -31,12 +29,5 @@ public static class BaseScene
         // The lives, coins and gems texts and buttons go on the HUD, which the title screen hides.
         Wire(new GameObject("BaseSceneController").AddComponent<BaseSceneController>(), hud.transform, "m_hud", hud.GetComponent<BaseHud>(),
             "m_screenLoader", screens, "m_popupService", popups, "m_saveService", save, "m_heartReplenishTimer", timer, "m_mainCamera", camera);
-    }
-
-    private static GameObject Child(string name, GameObject parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 }

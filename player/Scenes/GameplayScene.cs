@@ -15,12 +15,6 @@ public static class GameplayScene
         // The round's end reports the score to the leaderboard, through the player data server.
         Build.Make<BaseLeaderboardService>(new GameObject("LeaderboardService"));
         Build.Make<EmojiDynamoDB>(new GameObject("EmojiDynamoDB"));
-        // The level background and its music, which BackgroundManager loads by path.
-        foreach (string asset in new[] { "Music0", "Frenzy0" })
-        {
-            Engine.RegisterResource("Backgrounds/" + asset, new AudioClip { name = asset });
-        }
-        Engine.RegisterResource("Backgrounds/Background0", new Sprite { name = "Background0" });
         // Dropping bubbles fall through the board, the queue and each other, and bounce off the walls.
         foreach (int layer in new[] { BubblePrefabs.BubbleLayer, QueueLayer, DropLayer })
         {
@@ -35,12 +29,11 @@ public static class GameplayScene
         BubbleDatabase bubbles = BubblePrefabs.Database();
         FoodBubbleShooter shooter = FoodShooter(bubbles);
         BaseGameplayHUD hud = HudPrefabs.GameplayHud();
-        var ftue = new GameObject("FTUEManager");
-        var scrim = new GameObject("Scrim");
-        scrim.transform.SetParent(ftue.transform, false);
-        Build.Make<FTUEManager>(ftue, "m_scrim", Build.Make<TargetingScrim>(scrim), "m_FTUEDatabase", ScriptableObject.CreateInstance<FTUEDatabase>());
-        Build.Make<FTUEForceLevel>(ftue, "bubbleDatabase", bubbles);
-        Build.Make<GameInitializer>(new GameObject("GameInitializer"), "gamePrefab", Game<ActualGame>(shooter, hud), "testPrefab", Game<TestGame>(shooter, hud),
+        FtuePrefabs.ForceLevel(FtuePrefabs.Manager().gameObject, bubbles);
+        ActualGame game = Game<ActualGame>(shooter, hud);
+        TestGame test = Game<TestGame>(shooter, hud);
+        ModePrefabs.Add(bubbles, game, test);
+        Build.Make<GameInitializer>(new GameObject("GameInitializer"), "gamePrefab", game, "testPrefab", test,
             "popupService", popups, "saveService", SaveService.Instance, "uiCamera", uiCamera, "gameCamera", gameCamera,
             "bgmSetup", Build.Make<BackgroundMusicSetup>(new GameObject("Background")), "m_cameraShakeScript", gameCamera.gameObject.AddComponent<CameraShake>());
     }

@@ -24,9 +24,10 @@ namespace UnityEngine
             m_task = StandInHttp.Send(url, postData, headers);
         }
 
+        // The server is on this machine: the first look waits for its answer (up to 10 s), so a run repeats frame for frame.
         public bool isDone
         {
-            get { return m_task.IsCompleted; }
+            get { return m_task.Wait(TimeSpan.FromSeconds(10)); }
         }
 
         public override bool keepWaiting

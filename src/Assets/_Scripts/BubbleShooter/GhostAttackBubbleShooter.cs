@@ -294,6 +294,7 @@ namespace QuameVio.Emoji
             {
                 return;
             }
+            base.AddFoodIfFood(bubble, useDisplay);
         }
 
         protected override void RemoveFoodIfFood(IBubble bubble)
@@ -302,6 +303,7 @@ namespace QuameVio.Emoji
             {
                 return;
             }
+            base.RemoveFoodIfFood(bubble);
         }
 
         protected override IEnumerator SecondChanceSequence(int quantity)

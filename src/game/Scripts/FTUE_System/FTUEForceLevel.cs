@@ -49,7 +49,7 @@ namespace QuameVio.Emoji
 
         public IEnumerator StartSoon()
         {
-            yield return null;
+            while (queue.activeBubble == null) yield return null;
             hud.ForceFrenzyPause(true);
             ForceLayout();
             FTUEManager.CallFTUE("FTUETest");

@@ -1,6 +1,7 @@
 using System.Collections;
 using HutongGames.PlayMaker;
 using QuameVio.BubbleShooter.Actions;
+using QuameVio.Emoji;
 using QuameVio.PacPop;
 
 namespace QuameVio.BubbleShooter
@@ -14,6 +15,13 @@ namespace QuameVio.BubbleShooter
         // Builds the turn loop; the FSM starts on its next frame.
         public override void StartGame()
         {
+            // The shooter that plays (Championship's Load, which skips the base one, would leave it unset).
+            instance = this;
+            PacAnimBubbleShooterExtension pacAnim = GetComponent<PacAnimBubbleShooterExtension>();
+            if (pacAnim != null)
+            {
+                pacAnim.Init(bubbleLauncher as PacBubbleLauncher);
+            }
             PlayMakerFSM playMakerFsm = GetComponent<PlayMakerFSM>();
             if (playMakerFsm == null)
             {
@@ -39,6 +47,23 @@ namespace QuameVio.BubbleShooter
             fsm.AddTransition("Scroll", "FINISHED", "Start Turn");
             fsm.AddTransition("Game Won", ForceBoardScrollEvent, "Game Won");
             fsm.AddGlobalTransition(ForceBoardScrollEvent, "Scroll");
+            if (this is ChampionshipBubbleShooter)
+            {
+                // A cleared segment (not the last: that one wins) pops what is left and loads the next.
+                fsm.AddState("Is Segment Clear", new ChampionshipBubbleShooterIsSegmentClear { yesEvent = FsmEvent.GetFsmEvent("YES"), noEvent = FsmEvent.GetFsmEvent("NO") });
+                fsm.AddState("Load Next Segment", new ChampionshipBubbleShooterLoadNextSegment());
+                fsm.AddTransition("Check Game Over", "FINISHED", "Is Segment Clear");
+                fsm.AddTransition("Is Segment Clear", "YES", "Load Next Segment");
+                fsm.AddTransition("Is Segment Clear", "NO", "Next Bubble");
+                fsm.AddTransition("Load Next Segment", "FINISHED", "Next Bubble");
+            }
+            if (this is GhostAttackBubbleShooter)
+            {
+                // Once the board stops rotating, what is left hanging drops.
+                fsm.AddState("Is Done Rotating", new GhostAttackBubbleShooterIsDoneRotating());
+                fsm.AddTransition("End Turn", "FINISHED", "Is Done Rotating");
+                fsm.AddTransition("Is Done Rotating", "FINISHED", "Check Game Over");
+            }
         }
 
         protected override IEnumerator IntroSequence()

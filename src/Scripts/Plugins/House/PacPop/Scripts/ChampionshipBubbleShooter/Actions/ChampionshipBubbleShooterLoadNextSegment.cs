@@ -21,7 +21,7 @@ namespace QuameVio.PacPop
 
 			this.championshipBubbleShooter.SegmentLoadedEvent += OnSegmentLoadedEvent;
 
-			this.championshipBubbleShooter.LoadNextSegment();
+			if (!this.championshipBubbleShooter.LoadNextSegment()) { OnSegmentLoadedEvent(); return; }
 
 			if(this.scrollSFXID < 0)
 			{
