@@ -1,55 +1,11 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 public class SpecialBubbleTests
 {
-    private const string Play = "key P; wait 6; board; ";
-    private static readonly string Levels = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "PlaceholderLevelData");
-
-    // A level file as the editor saves it: rows of cells, each a colour letter (b r g y p v), a bubble type id, or '.'.
-    private static string LevelFile(params string[] rows)
-    {
-        var bubbles = new List<string>();
-        string colors = ".brgypv";
-        for (int row = 0; row < rows.Length; row++)
-        {
-            string[] cells = rows[row].Split(' ');
-            for (int col = 0; col < cells.Length; col++)
-            {
-                int color = colors.IndexOf(cells[col][0]);
-                if (cells[col] != ".")
-                {
-                    string data = color > 0 ? $"{{\\\"col\\\":{col},\\\"row\\\":{row},\\\"colorMask\\\":{1 << (color - 1)}}}" : $"{{\\\"col\\\":{col},\\\"row\\\":{row}}}";
-                    bubbles.Add($"{{\"bubbleType\":{(color > 0 ? "1" : cells[col])},\"bubbleData\":\"{data}\"}}");
-                }
-            }
-        }
-        string path = Path.Combine(Levels, "test_" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(path, "{\"levelSettings\":{\"startingBubbles\":[],\"colorWeights\":[{\"color\":0,\"weight\":1},{\"color\":1,\"weight\":1},"
-            + "{\"color\":2,\"weight\":1},{\"color\":4,\"weight\":1},{\"color\":8,\"weight\":1},{\"color\":16,\"weight\":1},{\"color\":32,\"weight\":1}],"
-            + $"\"bubbleCount\":30}},\"version\":\"0.0.2\",\"rowCount\":{rows.Length},\"bubbles\":[{string.Join(",", bubbles)}]}}");
-        return path;
-    }
-
-    private static string TestPlay(string level, string shots)
-    {
-        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18}");
-        try
-        {
-            return player.Run($"file {level}; tap LoadButton; " + Play + shots, "--scene", "LevelEditor");
-        }
-        finally
-        {
-            File.Delete(level);
-        }
-    }
-
     [Fact]
     public void RocketClearsItsColumn()
     {
-        string output = TestPlay(LevelFile(". . . . y y y", ". . . . g g", ". . . . b 15 b"), "shoot 0.5 5.7; wait 3; board");
+        string output = Levels.TestPlay(Levels.File("", ". . . . y y y", ". . . . g g", ". . . . b 15 b"), "shoot 0.5 5.7; wait 3; board");
 
         Assert.Contains("queue g g y b g\n   0 | . . . . y y y", output);
         Assert.Contains("   2 | . . . . b R b", output);
@@ -59,7 +15,7 @@ public class SpecialBubbleTests
     [Fact]
     public void MorphChangesColourAtEachTurnEnd()
     {
-        string output = TestPlay(LevelFile("g b g b g b g b g b g", "y p y p y p y p y p", "b v b 25 b v b 27 b v b"),
+        string output = Levels.TestPlay(Levels.File("", "g b g b g b g b g b g", "y p y p y p y p y p", "b v b 25 b v b 27 b v b"),
             "shoot 0.5 5.7; wait 3; board; shoot -3 5.7; wait 3; board");
         string[] boards = output.Split("score ");
 
@@ -71,7 +27,7 @@ public class SpecialBubbleTests
     [Fact]
     public void EmojiBubbleIsCollected()
     {
-        string output = TestPlay(LevelFile(". . . . y 80 y"), "screen; shoot 0.5 7.43; wait 3; board; screen");
+        string output = Levels.TestPlay(Levels.File("", ". . . . y 80 y"), "screen; shoot 0.5 7.43; wait 3; board; screen");
 
         Assert.Contains("   0 | . . . . y E y", output);
         Assert.Contains("text EmojiText: 0", output);
