@@ -8,25 +8,32 @@ public class EconomyTests
     public void MissionSwappedAdvancedInARoundCompletedAndLevelsUp()
     {
         using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"playerLevel\":2,\"completedMissions\":1,\"gems\":100}");
+        player.environment["PLAYER_SEED"] = "7";
         string[] maps = player.Run(Map + "screen; tap Mission1Swap; wait 4; screen; tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; "
-            + "shoot -4 0; wait 2; shoot -3 0; wait 2; shoot -4.5 0; wait 2; shoot 4 0; wait 2; key Space; wait 1; key Space; wait 1; key Space; wait 1; "
-            + "shoot 0 0; wait 63; tap ConfirmButton; wait 3; screen; wait 5; screen").Split("scene: ");
+            + "shoot -4.5 0; wait 70; tap ConfirmButton; wait 3; screen; wait 5; screen").Split("scene: ");
 
-        Assert.Contains("Mission1Text: Use your super 1 times", maps[1]);
+        Assert.Contains("Mission1Text: Play 2 rounds", maps[1]);
         Assert.Contains("PlayerGems: 70", maps[2]);
         Assert.Contains("Mission2Text: Score 1500 points in one game", maps[2]);
-        Assert.Contains("Mission1Count: 5000/1500", maps[3]);
+        Assert.Contains("Mission1Count: 20500/1500", maps[3]);
         Assert.Contains("UnlockText: Score bonus x1.15", maps[4]);
         Assert.Contains("LevelText: LV.3", maps[4]);
     }
 
+    // An emoji bubble popped in a round flies in on the world map and counts in the collection.
     [Fact]
-    public void CollectionShowsTheRescuedEmojis()
+    public void EmojiRescuedInARoundAppearsInTheCollection()
     {
-        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"emojiSavedData\":[{\"Id\":0,\"AmountRescued\":1},{\"Id\":3,\"AmountRescued\":1}]}");
-        string output = player.Run(Map + "tap CollectionButton; wait 3; screen");
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":2,\"hearts\":10,\"playerAge\":18}");
+        player.environment["PLAYER_SEED"] = "12";
+        string[] steps = player.Run(Map + "tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; board; shoot -3.6 0; wait 3; board; screen; wait 77; "
+            + "tap ConfirmButton; wait 11; screen; tap CollectionButton; wait 3; screen").Split("scene: ");
 
-        Assert.Contains("CollectionStatus: 2 / 29", output);
+        Assert.Contains("1003 |  y y E r", steps[0]);
+        Assert.Contains("1003 |  y y . r", steps[0]);
+        Assert.Contains("EmojiText: 1", steps[1]);
+        Assert.Contains("NumberOfEmojiSavedText: 1", steps[2]);
+        Assert.Contains("CollectionStatus: 1 / 29", steps[3]);
     }
 
     [Fact]

@@ -32,11 +32,12 @@ public class SocialTests
         using var player = new PlayerProcess().Write("facebook.json", "{\"loggedIn\":true," + Me.Substring(1) + ",\"friends\":{\"f1\":\"Ann Lee\"}}")
             .Write("playerData.json", "{\"playerAge\":18,\"playerId\":\"p-me\"}");
         player.environment["PLAYER_SERVER_DATA"] = data;
-        string output = player.Run("wait 6; shoot -4 0; wait 72; tap ConfirmButton; wait 5; "
+        player.environment["PLAYER_SEED"] = "7";
+        string output = player.Run("wait 6; shoot -4.5 0; wait 72; tap ConfirmButton; wait 5; "
             + "tap LeaderBoardButton; wait 2; screen", "--scene", "Gameplay");
         File.Delete(data);
 
-        Assert.Contains("text Rank: 1\ntext Score: 7925", output);
+        Assert.Contains("text Rank: 1\ntext Score: 9175", output);
         Assert.Contains("text Rank: 2\ntext PlayerName: Ann, L\ntext Score: 700", output);
     }
 

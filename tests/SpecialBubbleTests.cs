@@ -39,14 +39,13 @@ public class SpecialBubbleTests
     public void FullSuperMeterPutsTheSuperInTheQueueAndItsShotClearsItsPattern()
     {
         using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":2,\"playerAge\":18}");
-        string output = player.Run("wait 2; tap StartButton; wait 3; tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; "
-            + "shoot -4 0; wait 2; shoot -3 0; wait 2; shoot -4.5 0; wait 2; shoot 4 0; wait 2; key Space; wait 1; key Space; wait 1; key Space; wait 1; "
-            + "shoot 0 0; wait 3; shoot -1 0; wait 3; shoot 1 0; wait 3; shoot 2 0; wait 3; shoot -2 0; wait 3; key Space; wait 1; shoot 0 0; wait 3; board; shoot 1 0; wait 3; board");
-        string[] boards = output.Split("score ");
+        player.environment["PLAYER_SEED"] = "7";
+        string[] boards = player.Run("wait 2; tap StartButton; wait 3; tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; "
+            + "board; shoot -4.5 0; wait 3; board; shoot 2 0; wait 3; board").Split("score ");
 
-        Assert.Contains("queue S y b r g b", boards[1]);
-        Assert.Contains(" 998 | b b g g b b b . . . .", boards[1]);
-        Assert.Contains(" 998 | b b g g b . . . . . .", boards[2]);
-        Assert.Contains(" 999 |  g g . . . . . . . . .", boards[2]);
+        Assert.Contains("queue r r p v r\n", boards[1]);
+        Assert.Contains("queue S r p v r y\n", boards[2]);
+        Assert.Contains("1002 | . . . . y B r r r r r \n1003 |  . . . . p r v r r r .", boards[2]);
+        Assert.Contains("1002 | . . . . y B . . . r r \n1003 |  . . . . p . . . . r .", boards[3]);
     }
 }

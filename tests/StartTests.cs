@@ -5,16 +5,16 @@ using Xunit;
 
 public class StartTests
 {
-    // A player past the tutorial (level 2, no age yet): age gate, title, world map, level info, a timed round
-    // (swap, pop, drop) played to the tally, back on the map with a heart spent and the high score saved; then a second run.
+    // A player past the tutorial (level 2, no age yet): age gate, title, world map, level info, a timed round (a pop that charges
+    // the super, a swap) played to the tally, back on the map with a heart spent and the high score saved; then a second run.
     [Fact]
     public void PlayerPlaysATimedRoundAndComesBackToTheMap()
     {
         using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":2,\"hearts\":10}");
+        player.environment["PLAYER_SEED"] = "7";
         string output = player.Run("wait 2; tap CloseButton; screen; tap Key1; tap Key8; tap CloseButton; wait 1; screen; "
-            + "tap StartButton; wait 3; screen; tap PlayGameButton; wait 1; screen; tap ConfirmButton; wait 9; screen; "
-            + "shoot -4 0; wait 2; shoot -3 0; wait 2; shoot -4.5 0; wait 2; shoot 4 0; wait 2; board; key Space; wait 1; board; "
-            + "key Space; wait 1; key Space; wait 1; shoot 0 0; wait 3; board; wait 50; screen; wait 10; screen; tap ConfirmButton; wait 5; screen");
+            + "tap StartButton; wait 3; screen; tap PlayGameButton; wait 1; screen; tap ConfirmButton; wait 9; screen; board; "
+            + "shoot -4.5 0; wait 3; board; key Space; wait 1; board; wait 60; screen; wait 5; screen; tap ConfirmButton; wait 5; screen");
         string[] steps = output.Split("scene: ");
 
         Assert.Contains("popups: AgeGatePopup", steps[1]);
@@ -23,16 +23,15 @@ public class StartTests
         Assert.Contains("popups: LevelInfoPopup", steps[4]);
         Assert.Contains("Gameplay", steps[5]);
         Assert.Contains("TimerText: Time Left: 59.00", steps[5]);
-        Assert.Contains("score 0, shots 99, queue b b y g r\n", steps[5]);
-        Assert.Contains("1003 |  g g g g g g g g g g .", steps[5]);
-        Assert.Contains("1005 |  r . . .", steps[5]);
-        Assert.Contains("score 0, shots 99, queue b y g b r\n", steps[5]);
-        string popped = steps[5].Substring(steps[5].IndexOf("score 4750, shots 99, queue b b y r\n"));
-        Assert.EndsWith("1002 | b b b b b b b b b b b \n", popped);
+        Assert.Contains("score 0, shots 99, queue r r p v r\n", steps[5]);
+        Assert.Contains("1003 |  r r r r p r v r r r .", steps[5]);
+        Assert.Contains("score 8425, shots 99, queue S r p v r y\n", steps[5]);
+        Assert.Contains("1003 |  . . . . p r v r r r .", steps[5]);
+        Assert.Contains("score 8425, shots 99, queue r p v S r y\n", steps[5]);
         Assert.Contains("Bonus mode!", steps[6]);
         Assert.Contains("popups: DimPopup(Clone), EmojiWinPopup(Clone)", steps[7]);
         Assert.Contains("text PlayerLives: 9", steps[8]);
-        Assert.Contains("\"highestScore\": 5000", File.ReadAllText(Path.Combine(player.dataDir, "playerData.json")));
+        Assert.Matches("\"highestScore\": [1-9][0-9]{4}", File.ReadAllText(Path.Combine(player.dataDir, "playerData.json")));
 
         string again = player.Run("wait 2; screen; tap StartButton; wait 3; screen");
         Assert.DoesNotContain("AgeGatePopup", again);

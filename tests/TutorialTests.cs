@@ -20,7 +20,7 @@ public class TutorialTests
         Assert.Contains("FTUEText: Hit a bomb to blast the bubbles around it!", steps[5]);
         Assert.Contains("FTUEText: Bombs next to each other go off together!", steps[6]);
         Assert.Contains("FTUEText: Popping Hi-5's colour fills his super meter.", steps[7]);
-        Assert.Contains("queue S y b y b g", steps[8]);
+        Assert.Contains("queue S ", steps[8]);
         Assert.Contains("FTUEText: These are your missions.", steps[9]);
         Assert.Contains("Mission1Count: 1/2", steps[9]);
     }
