@@ -155,7 +155,7 @@ public static class Player
         Frames(1);
     }
 
-    // Clicks (with the right button if asked) the active UI object of that name, or the OnGUI button with that label; one frame.
+    // Presses and clicks (with the right button if asked) the active UI object of that name, or the OnGUI button with that label; one frame.
     private static void Tap(string name, bool right)
     {
         MonoBehaviour target = Object.FindObjectsOfType<MonoBehaviour>()
@@ -163,6 +163,10 @@ public static class Player
         if (target != null)
         {
             var click = new PointerEventData(EventSystem.current) { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left };
+            foreach (IPointerDownHandler down in target.GetComponentsInChildren<IPointerDownHandler>().Where(d => ((Component)d).gameObject == target.gameObject))
+            {
+                down.OnPointerDown(click);
+            }
             ((IPointerClickHandler)target).OnPointerClick(click);
         }
         else if (GUI.buttons.Contains(name))

@@ -61,6 +61,9 @@ public static class HudPrefabs
         return Engine.Prefab(() =>
         {
             GameObject go = Build.Object("EmojiWinPopup", null, typeof(Animator));
+            // Its intro's animation event shows the round's emojis.
+            go.GetComponent<Animator>().AddState("Hidden");
+            go.GetComponent<Animator>().AddState("Shown", "isOn").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
             var popup = go.AddComponent<EmojiWinPopup>();
             Build.Set(popup, "scoreText", Score(go, "TallyScore"));
             GameObject share = Build.Object("FacebookButton", go.transform);

@@ -106,9 +106,26 @@ public class FbService : IFacebookService
         if (FacebookInitDoneEvent != null) FacebookInitDoneEvent();
     }
 
+    // As the SDK's log-in dialog does, the answer comes on a later frame.
     public void Login(string[] permissions)
     {
         if (LoginStartedEvent != null) LoginStartedEvent();
+        new GameObject("FbService login").AddComponent<LoginAnswer>().service = this;
+    }
+
+    private class LoginAnswer : MonoBehaviour
+    {
+        public FbService service;
+
+        private void Update()
+        {
+            service.Answer();
+            Destroy(gameObject);
+        }
+    }
+
+    private void Answer()
+    {
         Account a = Load();
         a.loggedIn = true;
         Save(a);

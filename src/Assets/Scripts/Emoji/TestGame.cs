@@ -77,6 +77,13 @@ namespace QuameVio.Emoji
             bubbleShooter.IsLevelEditorGame = true;
             bubbleShooter.Init();
             bubbleShooter.Load(levelData);
+            if (foodShooter != null)
+            {
+                // As in ActualGame: the active character's super charges at the usual rate.
+                CharacterEnum character = SaveService.Instance.playerData.activeCharacter;
+                foodShooter.SetSuperFillRate(character == CharacterEnum.GENE ? SuperType.BounceChomp
+                    : character == CharacterEnum.JAILBREAK ? SuperType.SplitChomp : SuperType.SuperChomp, 0.33f);
+            }
             // A test level is short: its bubbles are in view from the start rather than scrolled in, so they take their place now.
             foreach (IBubble bubble in bubbleShooter.board.cells)
             {
