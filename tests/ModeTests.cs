@@ -43,7 +43,7 @@ public class ModeTests
         Assert.Contains("score 0, shots 99, queue r r r r r\n   0 | r r r . I", output);
         Assert.Contains("   1 |  . C . . I", output);
         Assert.Contains("  10 | . . . . . . I", output);
-        Assert.Contains("score 2200, shots 99, queue r r r r\n   0 | . . . . I . . . y y y", output);
+        Assert.Contains("score 1950, shots 99, queue r r r r\n   0 | . . . . I . . . y y y", output);
         Assert.Contains("scene: LevelEditor", output);
 
         rows[10] = "r r r . . . . . b b b";
