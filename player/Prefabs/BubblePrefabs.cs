@@ -42,8 +42,8 @@ public static class BubblePrefabs
         {
             GameObject go = Bubble(name);
             GameObject placement = Build.Object("ArtPlacement", go.transform, typeof(TextMesh));
-            return Build.Make<T>(go, fields.Concat(new object[] { "artPrefabPairs", art, "artPlacement", placement.transform, "randomBubbleText", placement.GetComponent<TextMesh>(),
-                "randomBubbleArtPrefab", art.First(a => a.color == BubbleColorMask.none).gameObject, "popEffectPrefab", pops[0].gameObject }).ToArray()).gameObject;
+            return SoundPrefabs.Add(Build.Make<T>(go, fields.Concat(new object[] { "artPrefabPairs", art, "artPlacement", placement.transform, "randomBubbleText", placement.GetComponent<TextMesh>(),
+                "randomBubbleArtPrefab", art.First(a => a.color == BubbleColorMask.none).gameObject, "popEffectPrefab", pops[0].gameObject }).ToArray()).gameObject);
         });
     }
 

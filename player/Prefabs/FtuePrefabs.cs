@@ -61,6 +61,13 @@ public static class FtuePrefabs
             Build.Make<ClickCall>(Build.Object("FTUEOkButton", go.transform, typeof(Button)), "target", go.GetComponent<FTUEProgress>(), "method", "FTUETic");
             return go.transform;
         });
+        db.GetFTUE("FTUE_PR2_CollectionRewards").prefab = Engine.Prefab(() =>
+        {
+            // Its button, over the whole screen, closes it.
+            GameObject go = Build.Object("FTUECollectionRewards", null, typeof(FTUEProgress));
+            Build.Make<ClickCall>(Build.Object("FTUEScreenButton", go.transform, typeof(Button), typeof(ScreenButton)), "target", go.GetComponent<FTUEProgress>(), "method", "FTUETic");
+            return go.transform;
+        });
         return db;
     }
 

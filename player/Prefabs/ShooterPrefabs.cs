@@ -31,6 +31,7 @@ public static class ShooterPrefabs
         {
             var go = new GameObject((type ?? typeof(FoodBubbleShooter)).Name);
             go.AddComponent(type ?? typeof(FoodBubbleShooter));
+            SoundPrefabs.Add(go);
             return Build.Make<FoodBubbleShooter>(go, "bubbleDatabase", database, "boardPrefab", board, "bubbleLauncherPrefab", launcher,
                 "scoreTextEffectPrefabs", scoreTexts, "introScroll", go.AddComponent<BubbleShooterScrollIntroAnimation>(),
                 "m_emojiHiFiveCharacterPrefab", Character("HiFive"), "m_emojiGeneCharacterPrefab", Character("Gene"),
@@ -90,6 +91,7 @@ public static class ShooterPrefabs
             {
                 triggers[i] = Build.Make<AnimatorOneShotAnimation>(Child(new[] { "Intro", "Swap", "NewBubble" }[i] + "Animation", go.transform, Vector3.zero).gameObject);
             }
+            Build.Make<SwapAnimation>(go, "swap", triggers[1]);
             SoundPrefabs.Add(go);
             return Build.Make<PacBubbleLauncher>(go, "aimLine", aimLine, "m_extraTapDeadZone", swapArea, "m_oneShotAnimationTriggers", triggers, "m_hiFiveAimLine", superAim, "m_geneAimLine", geneAim, "m_jailBreakAimLine", jailAim,
                 "pachinkoZones", ModePrefabs.Pachinko(go, fallOff));

@@ -1,5 +1,9 @@
 // The sound designer's part of the prefabs: the sound components on buttons, toggles, popups and one-shot animations
-// (their clips blank, named after their fields), and the AudioManager's per-clip settings.
+// (their clips blank, named after their fields), the notes of the sequential sounds, and the audio manager's per-clip
+// settings and keyed clips.
+using System.Collections.Generic;
+using System.Reflection;
+using QuameVio;
 using QuameVio.BubbleShooter;
 using QuameVio.Emoji;
 using UnityEngine;
@@ -8,9 +12,26 @@ using UnityEngine.UI;
 public static class SoundPrefabs
 {
     // A click on every button, a sound for each state of every toggle, the popups' intro and outro sounds (the one at
-    // the end of the intro only the first time), a sound as every one-shot animation starts.
+    // the end of the intro only the first time), a sound as every one-shot animation starts, and eight notes in every
+    // sequential sound set (pops, charges, reveals), named after the set and numbered.
     public static GameObject Add(GameObject root)
     {
+        foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            foreach (FieldInfo f in Cloner.SerializedFields(component.GetType()))
+            {
+                if (f.FieldType == typeof(SequencialAudioSet))
+                {
+                    string name = Build.FieldName(f.Name).Replace("Set", "");
+                    var notes = new AudioClip[8];
+                    for (int i = 0; i < notes.Length; i++)
+                    {
+                        notes[i] = new AudioClip { name = name + (i + 1) };
+                    }
+                    f.SetValue(component, new SequencialAudioSet { set = notes });
+                }
+            }
+        }
         foreach (Button button in root.GetComponentsInChildren<Button>(true))
         {
             Build.Add<ButtonSoundEffects>(button.gameObject);
@@ -46,8 +67,8 @@ public static class SoundPrefabs
         }
     }
 
-    // The AudioManager of the Base scene (kept for the run): the world map's level-up fanfares are stings, which lower
-    // the music while they play.
+    // The PacAudioManager of the Base scene (kept for the run): the world map's level-up fanfares are stings, which lower
+    // the music while they play; its AudioDatabase holds the clips that the game asks for by key.
     public static AudioManager Manager()
     {
         MissionHUDManager missions = Resources.Load<GameObject>("Screens/World1Screen").GetComponentInChildren<MissionHUDManager>(true);
@@ -57,6 +78,13 @@ public static class SoundPrefabs
         {
             configurations[i] = new AudioConfigPair { note = stings[i].name, audioClip = stings[i], config = new AudioClipConfiguration { isSting = true } };
         }
-        return Build.Make<AudioManager>(new GameObject("AudioManager"), "configurations", configurations);
+        var audio = ScriptableObject.CreateInstance<AudioDatabase>();
+        var clips = new Dictionary<string, AudioClip>();
+        foreach (string key in new[] { "BubbleSwap", "BubbleHitBad", "GhostSuck", "Panic", "VeryPanic" })
+        {
+            clips[key] = new AudioClip { name = key };
+        }
+        Build.Set(audio, "m_keyedAudioDictionary", clips);
+        return Build.Make<PacAudioManager>(new GameObject("AudioManager"), "configurations", configurations, "m_audioDB", audio);
     }
 }

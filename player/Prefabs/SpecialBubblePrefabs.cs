@@ -126,7 +126,7 @@ public static class SpecialBubblePrefabs
                 }
             }
             Build.Fill(bubble);
-            return go;
+            return SoundPrefabs.Add(go);
         });
     }
 
