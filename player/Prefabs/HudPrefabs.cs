@@ -61,9 +61,10 @@ public static class HudPrefabs
         return Engine.Prefab(() =>
         {
             GameObject go = Build.Object("EmojiWinPopup", null, typeof(Animator));
-            // Its intro's animation event shows the round's emojis.
+            // Its intro's animation event, once the intro has started, shows the round's emojis.
             go.GetComponent<Animator>().AddState("Hidden");
-            go.GetComponent<Animator>().AddState("Shown", "isOn").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
+            go.GetComponent<Animator>().AddState("Intro", "isOn").next = "Shown";
+            go.GetComponent<Animator>().AddState("Shown").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
             var popup = go.AddComponent<EmojiWinPopup>();
             Build.Set(popup, "scoreText", Score(go, "TallyScore"));
             GameObject share = Build.Object("FacebookButton", go.transform);

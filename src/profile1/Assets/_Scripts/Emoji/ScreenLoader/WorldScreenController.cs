@@ -288,7 +288,6 @@ namespace QuameVio.Emoji
 						if (goldEmojiCount > 85 ||
 							goldEmojiCount % 2 == 0)
 						{
-							HandleFlyToEffectFinishedEmoji(emojiSaved);
 							GameObject.Destroy(emojiSavedObject);
 							continue; //skip the rest here
 						}
