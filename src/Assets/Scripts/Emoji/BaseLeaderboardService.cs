@@ -73,7 +73,7 @@ namespace QuameVio.Emoji
         [ContextMenu("Test Leaderboard")]
         public void TestBoard()
         {
-            SaveService.Instance.playerData.playerLastRewarded = DateTimeOffset.MinValue;
+            SaveService.Instance.playerData.playerLastRewarded = DateTimeOffset.MinValue.AddDays(7);
             CheckForReward();
         }
 
@@ -107,7 +107,7 @@ namespace QuameVio.Emoji
             if (success)
             {
                 SaveService.Instance.playerData.playerLastRewarded = DateTimeOffset.Now;
-                int foundRank = 0;
+                int foundRank = -1;
                 for(int i = 0; i < group.Count; i++)
                 {
                     if(group[i].PlayerID == SaveService.Instance.playerData.playerId)
@@ -166,7 +166,10 @@ namespace QuameVio.Emoji
                         reward.itemQuantity = Mathf.RoundToInt(ItemService.GetQuantity(reward) * 3);
                         break;
                 }
-                OpenBoxRewardPopup(reward, false);
+                if (reward != null)
+                {
+                    OpenBoxRewardPopup(reward, false);
+                }
 
                 //Force a search so user doesn't get rewarded again
                 m_timer = 0f;
