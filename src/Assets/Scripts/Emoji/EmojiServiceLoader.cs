@@ -57,6 +57,18 @@ public class EmojiServiceLoader : BaseServiceLoader
         return service != null ? service : gameObject.AddComponent<T>();
     }
 
+    // A localization file that the content server gave (the language's, as the game ships it) replaces the shipped texts.
+    protected override void Awake()
+    {
+        base.Awake();
+        string fileName = QuameVio.Frameworks.Localization.Localization.GetLanguage() + ".json";
+        string localPath = DownloadManager.Instance.GetLocalPath(fileName);
+        if (!string.IsNullOrEmpty(localPath))
+        {
+            UpdateLocalizationText(fileName, localPath);
+        }
+    }
+
     private void UpdateLocalizationText ( string fileName, string fullLocalPath )
     {
         QuameVio.Frameworks.Localization.Localization.ApplyServerFile ( fullLocalPath );

@@ -299,6 +299,7 @@ namespace QuameVio.ServerService
 					   || string.IsNullOrEmpty(toc[i].lastModifiedOn))
 					{
 						LogIt.Error(this, "Missing data from the toc");
+						continue;
 					}
 
 					string newDownloadUri = toc[i].CDNURL;
