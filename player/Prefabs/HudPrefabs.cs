@@ -67,9 +67,10 @@ public static class HudPrefabs
             go.GetComponent<Animator>().AddState("Shown").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
             var popup = go.AddComponent<EmojiWinPopup>();
             Build.Set(popup, "scoreText", Score(go, "TallyScore"));
-            GameObject share = Build.Object("FacebookButton", go.transform);
-            Build.Set(share.AddComponent<FacebookButton>(), "m_shareButton", true);
-            Build.Fill(share.GetComponent<FacebookButton>());
+            // The share button: clicking calls ButtonClicked, as wired in the Inspector.
+            GameObject share = Build.Object("FacebookButton", go.transform, typeof(Button));
+            Build.Make<FacebookButton>(share, "m_shareButton", true, "m_buttonScript", share.GetComponent<Button>());
+            Build.Make<ClickCall>(share, "target", share.GetComponent<FacebookButton>(), "method", "ButtonClicked");
             Build.Set(popup, "m_facebookButton", share.GetComponent<FacebookButton>());
             var places = new Transform[6];
             for (int i = 0; i < places.Length; i++)

@@ -104,7 +104,7 @@ public static class SocialPrefabs
     }
 
     // A "FacebookButton" under parent that connects to Facebook (or logs out once connected) when its popup makes it active.
-    private static FacebookButton FacebookButton(Transform parent)
+    public static FacebookButton FacebookButton(Transform parent)
     {
         return Connect(Build.Object("FacebookButton", parent, typeof(Button)), false);
     }

@@ -59,7 +59,7 @@ public static class StorePrefabs
         return set;
     }
 
-    // The sound and music toggles, each showing whether it is on.
+    // The sound and music toggles, each showing whether it is on, and the Facebook connect (or log out) button.
     private static GameObject Settings()
     {
         AnimatorPopup popup = BasePrefabs.Popup(typeof(SettingsPopup), "SettingsPopup", null, "Settings");
@@ -68,6 +68,9 @@ public static class StorePrefabs
             Build.Add<Text>(toggle.gameObject);
             Build.Add<ToggleState>(toggle.gameObject);
         }
+        FacebookButton facebook = SocialPrefabs.FacebookButton(popup.transform);
+        Build.Set(facebook, "m_placement", FacebookButtonPlacement.Settings);
+        Build.Set(popup, "m_facebookButton", facebook);
         return popup.gameObject;
     }
 

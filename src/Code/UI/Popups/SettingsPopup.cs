@@ -11,6 +11,8 @@ namespace QuameVio.Emoji
         private Toggle m_sfxToggle;
         [SerializeField]
         private Toggle m_bgmToggle;
+        [SerializeField]
+        private FacebookButton m_facebookButton;
 
         public PopupService popupService { get; set; }
 
@@ -32,6 +34,12 @@ namespace QuameVio.Emoji
             base.OnEnable();
             m_sfxToggle.onValueChanged.AddListener(OnSfxToggled);
             m_bgmToggle.onValueChanged.AddListener(OnBgmToggled);
+            // Connects to Facebook or logs out; hidden from players under age, as in the inbox and the leaderboard.
+            if (m_facebookButton != null)
+            {
+                m_facebookButton.gameObject.SetActive(!CoppaCompliance.IsUnderAge);
+                m_facebookButton.IsActive = true;
+            }
         }
 
         protected override void OnDisable()
