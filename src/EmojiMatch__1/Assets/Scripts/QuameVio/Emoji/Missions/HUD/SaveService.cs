@@ -90,8 +90,12 @@ namespace QuameVio.Emoji
             if (m_playerData == null)
             {
                 m_playerData = new PlayerData();
-                m_playerData.playerId = SystemInfo.deviceUniqueIdentifier;
                 m_playerData.hearts = ArBTestingService.GetInt(ArBTestingService.DataPoint.HeartStartingQuantity);
+            }
+            // A profile without an id (a new one, or one written by hand) gets this device's.
+            if (string.IsNullOrEmpty(m_playerData.playerId))
+            {
+                m_playerData.playerId = SystemInfo.deviceUniqueIdentifier;
             }
         }
 
