@@ -57,14 +57,43 @@ public class EconomyTests
         Assert.Contains("PlayerGems: 5", output);
     }
 
+    // Extra time, super fill and rainbow queue bought: the round starts longer, with the super and the rainbows in the queue.
     [Fact]
     public void BoosterCostsItsPriceAndShowsInTheRound()
     {
-        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"playerLevel\":2,\"coins\":1000}");
-        string output = player.Run(Map + "tap PlayGameButton; wait 1; tap ExtraTimeBooster; wait 1; screen; tap ConfirmButton; wait 9; screen");
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"playerLevel\":2,\"coins\":4000}");
+        string output = player.Run(Map + "tap PlayGameButton; wait 1; tap ExtraTimeBooster; tap SuperFillBooster; tap RainbowQueueBooster; wait 3; screen; "
+            + "tap ConfirmButton; wait 9; screen; board");
 
-        Assert.Contains("PlayerCoins: 500", output);
+        Assert.Contains("PlayerCoins: 600", output);
         Assert.Contains("TimerText: Time Left: 69.00", output);
+        Assert.Contains("queue S R R R R ", output);
+    }
+
+    // A gold box of 3 coins shows on the tally beside the emoji, and pays 3 coins on the map.
+    [Fact]
+    public void GoldBoxShowsOnTheTallyAndPaysItsCoinsOnce()
+    {
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":2,\"hearts\":10,\"playerAge\":18}");
+        player.environment["PLAYER_SEED"] = "22";
+        string[] steps = player.Run(Map + "tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; shoot -3.6 0; wait 3; shoot 3.6 0; wait 3; "
+            + "shoot -2 0; wait 80; screen; tap ConfirmButton; wait 12; screen").Split("scene: ");
+
+        Assert.Contains("EmojiSavedCountText: x1\ntext EmojiSavedCountText: x3", steps[1]);
+        Assert.Contains("PlayerCoins: 103", steps[2]);
+    }
+
+    // At player level 5 Gene's page of the collection unlocks Gene, who can then be chosen for a round.
+    [Fact]
+    public void GeneUnlocksInTheCollectionAndIsChosenAtLevelFive()
+    {
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":5,\"playerAge\":18}");
+        string output = player.Run(Map + "tap CollectionButton; wait 3; tap ScrollRightButton; wait 2; tap ScrollRightButton; wait 2; "
+            + "tap ScrollRightButton; wait 2; screen; tap ConfirmButton; wait 2; tap HomeButton; wait 4; tap PlayGameButton; wait 1; "
+            + "tap LeftCharacterSelectButton; wait 1; screen");
+
+        Assert.Contains("UnlockText: Gene joins the team!", output);
+        Assert.Contains("TooltipText: Gene's super splits into a spray of bubbles.", output);
     }
 
     [Fact]

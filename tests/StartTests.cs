@@ -6,7 +6,8 @@ using Xunit;
 public class StartTests
 {
     // A player past the tutorial (level 2, no age yet): age gate, title, world map, level info, a timed round (a pop that charges
-    // the super, a swap) played to the tally, back on the map with a heart spent and the high score saved; then a second run.
+    // the super, a swap) played to the tally, back on the map with a heart spent and the high score saved and posted (the profile
+    // gets the device's player id); then a second run.
     [Fact]
     public void PlayerPlaysATimedRoundAndComesBackToTheMap()
     {
@@ -14,7 +15,8 @@ public class StartTests
         player.environment["PLAYER_SEED"] = "7";
         string output = player.Run("wait 2; tap CloseButton; screen; tap Key1; tap Key8; tap CloseButton; wait 1; screen; "
             + "tap StartButton; wait 3; screen; tap PlayGameButton; wait 1; screen; tap ConfirmButton; wait 9; screen; board; "
-            + "shoot -4.5 0; wait 3; board; key Space; wait 1; board; wait 60; screen; wait 5; screen; tap ConfirmButton; wait 5; screen");
+            + "shoot -4.5 0; wait 3; board; key Space; wait 1; board; wait 60; screen; wait 5; screen; tap ConfirmButton; wait 5; screen; "
+            + "tap LeaderBoardButton; wait 2; screen");
         string[] steps = output.Split("scene: ");
 
         Assert.Contains("popups: AgeGatePopup", steps[1]);
@@ -32,6 +34,7 @@ public class StartTests
         Assert.Contains("popups: DimPopup(Clone), EmojiWinPopup(Clone)", steps[7]);
         Assert.Contains("text PlayerLives: 9", steps[8]);
         Assert.Matches("\"highestScore\": [1-9][0-9]{4}", File.ReadAllText(Path.Combine(player.dataDir, "playerData.json")));
+        Assert.Matches("text Rank: 1\ntext Score: [1-9][0-9]{4}", steps[9]);
 
         string again = player.Run("wait 2; screen; tap StartButton; wait 3; screen");
         Assert.DoesNotContain("AgeGatePopup", again);
