@@ -52,10 +52,10 @@ public class SocialTests
             + "\"previousScore\":0,\"accountLevel\":3}";
         string me = ann.Replace("p-ann", "p-me").Replace("f1", "me").Replace("900", "700");
         string profile = "{\"playerAge\":18,\"playerLevel\":2,\"playerId\":\"p-me\",\"playerLastScored\":\"" + today.ToString("o") + "\"";
+        string facebook = "{\"loggedIn\":true," + Me.Substring(1) + ",\"friends\":{\"f1\":\"Ann Lee\"}}";
         string data = Path.GetTempFileName();
-        using var absent = new PlayerProcess().Write("facebook.json", "{\"loggedIn\":true," + Me.Substring(1) + ",\"friends\":{\"f1\":\"Ann Lee\"}}")
-            .Write("playerData.json", profile + "}");
-        using var second = new PlayerProcess().Write("facebook.json", "{\"loggedIn\":true," + Me.Substring(1) + ",\"friends\":{\"f1\":\"Ann Lee\"}}")
+        using var absent = new PlayerProcess().Write("facebook.json", facebook).Write("playerData.json", profile + "}");
+        using var second = new PlayerProcess().Write("facebook.json", facebook)
             .Write("playerData.json", profile + ",\"playerLastRewarded\":\"" + today.ToString("o") + "\"}");
         absent.environment["PLAYER_SERVER_DATA"] = second.environment["PLAYER_SERVER_DATA"] = data;
         second.environment["PLAYER_DEBUG_PANELS"] = "1";
