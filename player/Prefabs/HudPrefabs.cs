@@ -61,14 +61,16 @@ public static class HudPrefabs
         return Engine.Prefab(() =>
         {
             GameObject go = Build.Object("EmojiWinPopup", null, typeof(Animator));
-            // Its intro's animation event shows the round's emojis.
+            // Its intro's animation event, once the intro has started, shows the round's emojis.
             go.GetComponent<Animator>().AddState("Hidden");
-            go.GetComponent<Animator>().AddState("Shown", "isOn").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
+            go.GetComponent<Animator>().AddState("Intro", "isOn").next = "Shown";
+            go.GetComponent<Animator>().AddState("Shown").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
             var popup = go.AddComponent<EmojiWinPopup>();
             Build.Set(popup, "scoreText", Score(go, "TallyScore"));
-            GameObject share = Build.Object("FacebookButton", go.transform);
-            Build.Set(share.AddComponent<FacebookButton>(), "m_shareButton", true);
-            Build.Fill(share.GetComponent<FacebookButton>());
+            // The share button: clicking calls ButtonClicked, as wired in the Inspector.
+            GameObject share = Build.Object("FacebookButton", go.transform, typeof(Button));
+            Build.Make<FacebookButton>(share, "m_shareButton", true, "m_buttonScript", share.GetComponent<Button>());
+            Build.Make<ClickCall>(share, "target", share.GetComponent<FacebookButton>(), "method", "ButtonClicked");
             Build.Set(popup, "m_facebookButton", share.GetComponent<FacebookButton>());
             var places = new Transform[6];
             for (int i = 0; i < places.Length; i++)
