@@ -29,7 +29,7 @@ public static class EditorPrefabs
         Build.Make<EventSystem>(new GameObject("EventSystem"));
         var go = new GameObject("LevelEditor");
         T editor = go.AddComponent<T>();
-        editor.levelDataDirectoryPath = levelFolder ?? editor.levelDataDirectoryPath;
+        editor.levelDataDirectoryPath = levelFolder;
         BubbleDatabase db = BubblePrefabs.Database();
         editor.bubbleDatabase = db;
         // The board sits where the Gameplay scene has it: 11 cells wide around x = 0, under the top of the screen.
@@ -39,9 +39,12 @@ public static class EditorPrefabs
         Transform canvas = Child("Canvas", go.transform);
         var icons = new Dictionary<string, Sprite>();
         Transform palette = Child("Palette", canvas);
+        // A colour brush paints the round's coloured bubble (type 1); a plain one (PlainRedBrush...) the plain ColoredBubble (3),
+        // the one that the food, spike, vanishing and moving steel brushes turn into theirs.
         foreach (BubbleColorMask color in Colors())
         {
             Brush(Child(Title(color.ToString()) + "Brush", palette), typeof(ColoredBubblePaintable), icons, "bubbleType", 1, "color", color);
+            Brush(Child("Plain" + Title(color.ToString()) + "Brush", palette), typeof(ColoredBubblePaintable), icons, "bubbleType", 3, "color", color);
         }
         Brush(Child("EraserBrush", palette), typeof(RemoveBubblePaintable), icons);
         Component eraser = Brush(Child("PacEraserBrush", palette), typeof(RemoveBubblePaintablePac), icons);
@@ -70,6 +73,8 @@ public static class EditorPrefabs
         {
             Brush(Child(name, obstacles), type, icons, "bubbleType", bubbleType);
         }
+        // The multi-hit bubble it paints takes three hits (it has art for three lives).
+        Build.Find<MultiHitWildBubblePaintable>(obstacles.gameObject).liveStates = 3;
         // Every other special bubble of the database gets a plain brush named after its prefab (RocketBubbleBrush...).
         foreach (var (id, prefab) in Prefabs(db).Where(p => p.Key > 5 && !obstacleBrushes.Any(b => b.Item3 == p.Key)))
         {
@@ -206,10 +211,13 @@ public static class EditorPrefabs
         return brush;
     }
 
-    // A tab toggle and its panel, as LevelEditor's NameTab/NamePanel fields (on: shown at the start).
+    // A tab toggle and its panel, as LevelEditor's NameTab/NamePanel fields (on: shown at the start); the tabs are one
+    // toggle group on parent, so one panel is always open.
     private static Transform Tab(LevelEditor editor, string name, Transform parent, bool on)
     {
-        Set(editor, name + "PanelTab", Build.Make<Toggle>(Child(Title(name) + "Tab", parent).gameObject, "m_IsOn", on));
+        Toggle tab = Build.Make<Toggle>(Child(Title(name) + "Tab", parent).gameObject, "m_IsOn", on);
+        tab.group = Build.Add<ToggleGroup>(parent.gameObject);
+        Set(editor, name + "PanelTab", tab);
         Transform panel = Build.Object(Title(name) + "Panel", parent, typeof(RectTransform)).transform;
         Set(editor, name + "Panel", panel);
         return panel;

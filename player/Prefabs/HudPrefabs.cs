@@ -36,7 +36,8 @@ public static class HudPrefabs
         });
     }
 
-    // The popups of a round (pause, quit check, second chance, win/tally, fail), as the Gameplay scene's PopupService lists them.
+    // The popups of a round (pause, quit check, second chance, win/tally, fail, the modes' result), as the Gameplay scene's
+    // PopupService lists them.
     public static List<PopupConfig> RoundPopups()
     {
         GameObject win = WinPopup();
@@ -48,6 +49,7 @@ public static class HudPrefabs
             Config("EmojiWinPopup", win, true),
             Config("EmojiWinLowPopup", win, true),
             Config("GenericFailPopup", Popup<GenericFailPopup>("GenericFailPopup", null)),
+            Config("PacWinPopup", PacWinPopup()),
             Config("GemStorePopup", GemStore()),
             Config("PurchaseSuccessfulPopup", Popup<PurchaseSuccessfulPopup>("PurchaseSuccessfulPopup", "Thank you!")),
         };
@@ -66,10 +68,7 @@ public static class HudPrefabs
             go.GetComponent<Animator>().AddState("Shown", "isOn").behaviours.Add(StateEvent.Make("ShowEmojis", null, false));
             var popup = go.AddComponent<EmojiWinPopup>();
             Build.Set(popup, "scoreText", Score(go, "TallyScore"));
-            GameObject share = Build.Object("FacebookButton", go.transform);
-            Build.Set(share.AddComponent<FacebookButton>(), "m_shareButton", true);
-            Build.Fill(share.GetComponent<FacebookButton>());
-            Build.Set(popup, "m_facebookButton", share.GetComponent<FacebookButton>());
+            Build.Set(popup, "m_facebookButton", Share(go));
             var places = new Transform[6];
             for (int i = 0; i < places.Length; i++)
             {
@@ -85,6 +84,39 @@ public static class HudPrefabs
             Title(go, "Tally");
             return go;
         });
+    }
+
+    // The result of a mode's round (TestGame's): a title for each mode, of which it shows its mode's, the score, the bonus
+    // score and the share button; its close button is its confirm button.
+    private static GameObject PacWinPopup()
+    {
+        return Engine.Prefab(() =>
+        {
+            GameObject go = Build.Object("PacWinPopup", null, typeof(Animator));
+            var popup = go.AddComponent<PacWinPopup>();
+            Button confirm = Build.Object("ConfirmButton", go.transform, typeof(Button)).GetComponent<Button>();
+            Build.Set(popup, "confirmButton", confirm);
+            Build.Set(popup, "m_closeButton", confirm);
+            Build.Set(popup, "scoreText", Score(go, "TallyScore"));
+            Build.Set(popup, "m_bonusScoreText", Score(go, "BonusScore"));
+            Build.Set(popup, "m_facebookButton", Share(go));
+            Build.Set(popup, "m_imageDescriptionArray", Array.ConvertAll(new[] { "Rescue", "Championship", "Ghost Attack", "Challenge" }, title =>
+            {
+                GameObject image = Build.Object(title.Replace(" ", "") + "Title", go.transform, typeof(Image));
+                Title(image, title);
+                return image.GetComponent<Image>();
+            }));
+            Build.Fill(popup);
+            return go;
+        });
+    }
+
+    private static FacebookButton Share(GameObject popup)
+    {
+        GameObject share = Build.Object("FacebookButton", popup.transform);
+        Build.Set(share.AddComponent<FacebookButton>(), "m_shareButton", true);
+        Build.Fill(share.GetComponent<FacebookButton>());
+        return share.GetComponent<FacebookButton>();
     }
 
     // Opened when a second chance is bought without the gems: six gem packs.

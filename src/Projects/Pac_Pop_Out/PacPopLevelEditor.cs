@@ -787,6 +787,9 @@ namespace QuameVio.Emoji
 
 		private void SetChampionDropDownsToDefaults()
 		{
+			//-A new level gets the release rows a loaded level is padded with-//
+			SetChampionDropDownsToLoadedValues(new PacPopLevelData());
+
 			if (m_ghostTypeDropDownList.Length > 0)
 			{
 				for (int i = 0; i < m_ghostTypeDropDownList.Length; i++)
@@ -829,11 +832,11 @@ namespace QuameVio.Emoji
 				{
 					if(j == 0)
 					{
-						levelData.GhostReleaseSettings.Add(PacPopLevelData.ChampGhostReleaseSettings.GetInstance(1, "none", "none", "none"));
+						levelData.GhostReleaseSettings.Add(PacPopLevelData.ChampGhostReleaseSettings.GetInstance(1, "NONE", "NONE", "NONE"));
 					}
 					else
 					{
-						levelData.GhostReleaseSettings.Add(PacPopLevelData.ChampGhostReleaseSettings.GetInstance(3, "none", "none", "none"));
+						levelData.GhostReleaseSettings.Add(PacPopLevelData.ChampGhostReleaseSettings.GetInstance(3, "NONE", "NONE", "NONE"));
 					}
 				}
 				
@@ -890,16 +893,23 @@ namespace QuameVio.Emoji
 			levelData.PreGameBooster1 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(BoosterType.EditorBoosterTypesPreGame.ObstacleSwap));
          levelData.PreGameBooster2 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(BoosterType.EditorBoosterTypesPreGame.SuperPellet));
 			levelData.PreGameBooster3 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(BoosterType.EditorBoosterTypesPreGame.RainbowPellet));
+			SetBoostersDropDownsToLoadedValues(levelData);
 		}
 
 		private void SetBoostersDropDownsToLoadedValues(PacPopLevelData newLevelData)
 		{
-			levelData.InGameBooster1 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorInGameBoosterTypeToID(BoosterType.EditorBoosterTypesInGame.Rainbow));
-			levelData.InGameBooster2 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorInGameBoosterTypeToID(BoosterType.EditorBoosterTypesInGame.SuperAim));
-			levelData.InGameBooster3 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorInGameBoosterTypeToID(BoosterType.EditorBoosterTypesInGame.SuperBlast));
-			levelData.PreGameBooster1 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(BoosterType.EditorBoosterTypesPreGame.ObstacleSwap));
-         levelData.PreGameBooster2 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(BoosterType.EditorBoosterTypesPreGame.SuperPellet));
-			levelData.PreGameBooster3 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(BoosterType.EditorBoosterTypesPreGame.RainbowPellet));
+			levelData.InGameBooster1 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorInGameBoosterTypeToID(newLevelData.InGameBooster1));
+			levelData.InGameBooster2 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorInGameBoosterTypeToID(newLevelData.InGameBooster2));
+			levelData.InGameBooster3 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorInGameBoosterTypeToID(newLevelData.InGameBooster3));
+			levelData.PreGameBooster1 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(newLevelData.PreGameBooster1));
+         levelData.PreGameBooster2 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(newLevelData.PreGameBooster2));
+			levelData.PreGameBooster3 = BoosterType.GetNameOfBooster(BoosterType.ConvertEditorPreGameBoosterTypeToID(newLevelData.PreGameBooster3));
+			m_inGameBoosters[0].value = (int)levelData.InGameBooster1.ToEnum<BoosterType.EditorBoosterTypesInGame>();
+			m_inGameBoosters[1].value = (int)levelData.InGameBooster2.ToEnum<BoosterType.EditorBoosterTypesInGame>();
+			m_inGameBoosters[2].value = (int)levelData.InGameBooster3.ToEnum<BoosterType.EditorBoosterTypesInGame>();
+			m_preGameBoosters[0].value = (int)levelData.PreGameBooster1.ToEnum<BoosterType.EditorBoosterTypesPreGame>();
+			m_preGameBoosters[1].value = (int)levelData.PreGameBooster2.ToEnum<BoosterType.EditorBoosterTypesPreGame>();
+			m_preGameBoosters[2].value = (int)levelData.PreGameBooster3.ToEnum<BoosterType.EditorBoosterTypesPreGame>();
 		}
 
 		private List<string> GetGhostDropDownOptions

@@ -15,7 +15,10 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         [SerializeField] private bool m_IsOn;
+        // Not a serialized field here, so that filling a built scene's blank fields gives no toggle a group of its own.
+        public ToggleGroup group { get; set; }
 
+        // In a group, the last toggle on stays on unless the group allows switching off.
         public bool isOn
         {
             get { return m_IsOn; }
@@ -24,7 +27,12 @@ namespace UnityEngine.UI
                 if (m_IsOn != value)
                 {
                     m_IsOn = value;
-                    onValueChanged.Invoke(value);
+                    if (group != null && (m_IsOn || (!group.AnyTogglesOn() && !group.allowSwitchOff)))
+                    {
+                        m_IsOn = true;
+                        group.NotifyToggleOn(this);
+                    }
+                    onValueChanged.Invoke(m_IsOn);
                 }
             }
         }

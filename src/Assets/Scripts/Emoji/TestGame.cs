@@ -1,11 +1,12 @@
-using System.Collections;
 using QuameVio.BubbleShooter;
+using QuameVio.ServerService;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace QuameVio.Emoji
 {
-    // Plays a level file saved by the level editor, then goes back to the editor.
+    // Plays a level file saved by a level editor (from its folder, as the editor hands it on), shows the result popup of
+    // the level's mode, then goes back to that editor.
     public class TestGame : Game
     {
         [SerializeField]
@@ -27,12 +28,15 @@ namespace QuameVio.Emoji
         private BaseGameplayHUD m_ghostAttackHudPrefab;
 
         private string m_levelFileName;
+        private GameType m_gameMode;
         private Camera m_gameCamera;
         private BaseGameplayHUD m_hudPrefab;
 
         public void Init(string levelFileName, PopupService popupService, Camera uiCamera, Camera gameCamera)
         {
             m_levelFileName = levelFileName;
+            m_resourcesLoadPath = BaseGameInitializer.GetLevelConfiguration<string>("resourcesLoadPath", m_resourcesLoadPath);
+            m_levelEditorScene = BaseGameInitializer.GetLevelConfiguration<string>("levelEditorScene", m_levelEditorScene);
             m_gameCamera = gameCamera;
             Init(popupService, uiCamera);
         }
@@ -40,7 +44,10 @@ namespace QuameVio.Emoji
         protected override BubbleShooter.BubbleShooter InitializeBubbleShooter()
         {
             PacPopLevelData levelData = LocalLevelLoader.LoadFromResources<PacPopLevelData>(m_levelFileName, m_resourcesLoadPath);
+            // As in ActualGame: the level's tilesets and colours, by the active character's colour.
+            Utils.MBSingleton<BaseServiceLoader>.Get.GetService<EmojiBlitzService>().SetupNewLevel(CharacterEnumHelpers.GetCharacterColor(SaveService.Instance.playerData.activeCharacter));
             GameType gameMode = Extensions.ToEnum<GameType>(levelData.GameMode);
+            m_gameMode = gameMode;
             BubbleShooter.BubbleShooter shooterPrefab = bubbleShooterPrefab;
             m_hudPrefab = hudPrefab;
             switch (gameMode)
@@ -138,13 +145,13 @@ namespace QuameVio.Emoji
         protected override void Win()
         {
             Debug.Log("Test level " + m_levelFileName + " won with " + bubbleShooter.score);
-            StartCoroutine(ReturnToEditor());
+            OpenResultPopup();
         }
 
         protected override void Lose()
         {
             Debug.Log("Test level " + m_levelFileName + " lost with " + bubbleShooter.score);
-            StartCoroutine(ReturnToEditor());
+            OpenResultPopup();
         }
 
         protected override void Pause()
@@ -159,9 +166,32 @@ namespace QuameVio.Emoji
             }
         }
 
-        private IEnumerator ReturnToEditor()
+        // The round's end as a player sees it: the popup with its mode's title and the score, which follows points still
+        // coming in (as ActualGame's win popup does).
+        private void OpenResultPopup()
         {
-            yield return new WaitForSeconds(2f);
+            PacWinPopup popup = popupService.GetPopup<PacWinPopup>("PacWinPopup");
+            popup.CurGameMode = m_gameMode;
+            HandleScoreChanged(bubbleShooter.score);
+            popup.starCount = bubbleShooter.stars;
+            popup.ConfirmEvent += ReturnToEditor;
+            bubbleShooter.ScoreChangedEvent += HandleScoreChanged;
+            popupService.OpenPopup(popup);
+        }
+
+        private void HandleScoreChanged(int score)
+        {
+            PacWinPopup popup = popupService.GetPopup<PacWinPopup>("PacWinPopup");
+            popup.SetupScoreForPopup(0, score);
+            popup.score = score;
+        }
+
+        private void ReturnToEditor()
+        {
+            PacWinPopup popup = popupService.GetPopup<PacWinPopup>("PacWinPopup");
+            popup.ConfirmEvent -= ReturnToEditor;
+            bubbleShooter.ScoreChangedEvent -= HandleScoreChanged;
+            popupService.ClosePopup(popup);
             SceneManager.LoadScene(m_levelEditorScene);
         }
     }

@@ -403,6 +403,8 @@ namespace QuameVio.BubbleShooter.LevelEditor{
 		protected virtual void TestLevel(string fileNameWithoutExt){
 			BaseGameInitializer.SetLevelConfiguration ("isTesting", true);
 			BaseGameInitializer.SetLevelConfiguration ("levelFileName", fileNameWithoutExt);
+			BaseGameInitializer.SetLevelConfiguration ("resourcesLoadPath", resourcesLoadPath);
+			BaseGameInitializer.SetLevelConfiguration ("levelEditorScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene ().name);
 			
 			BaseGameInitializer.PlayLevel ("Gameplay");
 		}

@@ -894,7 +894,7 @@ namespace QuameVio.Emoji
             {
                 this.score = this.forceedScore;
             }
-            if (this.m_secondChanceUsed == false && this.score < SaveService.Instance.playerData.highestScore && this.score > 
+            if (this.m_secondChanceUsed == false && this.m_game as ActualGame && this.score < SaveService.Instance.playerData.highestScore && this.score > 
                 (SaveService.Instance.playerData.highestScore * ArBTestingService.GetFloat(ArBTestingService.DataPoint.RoundExtendThreshold)))
             {
                 m_secondChanceUsed = true;
@@ -907,7 +907,10 @@ namespace QuameVio.Emoji
             }
             if (m_readyToLose)
             {
-                (m_game as ActualGame).ForceFrenzyOff();
+                if (this.m_game as ActualGame)
+                {
+                    (m_game as ActualGame).ForceFrenzyOff();
+                }
                 bool waitingForAnimationToFinish = false;
                 this.m_emojiCharacter.PlayAnimation(EmojiCharacterSpineAnimController.AnimationTriggers.Win);
                 yield return new WaitForSeconds(1f);
@@ -1344,7 +1347,11 @@ namespace QuameVio.Emoji
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
-            Utils.MBSingleton<QuameVio.ServerService.BaseServiceLoader>.Get.GetService<EmojiBlitzService>().AddMoreBubblesToBoard(board, bubbleDatabase, this.colorRandomizers);
+            // A level editor's test level is played as painted: no chunks are added above it.
+            if (!IsLevelEditorGame)
+            {
+                Utils.MBSingleton<QuameVio.ServerService.BaseServiceLoader>.Get.GetService<EmojiBlitzService>().AddMoreBubblesToBoard(board, bubbleDatabase, this.colorRandomizers);
+            }
             yield break;
         }
 

@@ -655,7 +655,7 @@ namespace QuameVio.Emoji
                         spinCheck++;
                         if (releaseIndex > 9)
                         {
-                            releaseIndex = 1;
+                            releaseIndex = 0;
                         }
 
                         string[] comparisonSet = { m_levelDataAsPacPop.GhostReleaseSettings[releaseIndex].leftReleaseGhost, 
