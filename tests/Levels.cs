@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Xunit;
 
 // Level files for test-plays from the level editor, as a designer makes them.
 public static class Levels
 {
     private const string Play = "key P; wait 6; board; ";
+    // Ends a script whose round is over: the screen with the result popup, its confirm, the screen after it.
+    public const string Confirm = "screen; tap ConfirmButton; wait 1; screen";
     private static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "PlaceholderLevelData");
 
     // A level file as the editor saves it, with more settings (",\"GameMode\":...") if given: rows of cells, each a colour letter (b r g y p v), a bubble type id, or '.'.
@@ -31,6 +34,16 @@ public static class Levels
             + "{\"color\":2,\"weight\":1},{\"color\":4,\"weight\":1},{\"color\":8,\"weight\":1},{\"color\":16,\"weight\":1},{\"color\":32,\"weight\":1}],"
             + $"\"bubbleCount\":30}},\"version\":\"0.0.2\",\"rowCount\":{rows.Length},\"bubbles\":[{string.Join(",", bubbles)}]{settings}}}");
         return path;
+    }
+
+    // The round ended with the result popup of its mode (its title and the score), and its confirm went back to the editor.
+    public static void AssertResult(string output, string title, string score, string editor = "LevelEditor")
+    {
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("PacWinPopup(Clone)", screens[^2]);
+        Assert.Contains($"text TallyScore: {score}\n", screens[^2]);
+        Assert.Contains($"text Title: {title}\n", screens[^2]);
+        Assert.StartsWith(editor + "\n", screens[^1]);
     }
 
     public static string TestPlay(string level, string shots)

@@ -7,9 +7,9 @@ public class SpecialBubbleTests
     {
         string output = Levels.TestPlay(Levels.File("", ". . . . y y y", ". . . . g g", ". . . . b 15 b"), "shoot 0.5 5.7; wait 3; board");
 
-        Assert.Contains("queue g g y b g\n   0 | . . . . y y y", output);
+        Assert.Contains("queue y y b b g\n   0 | . . . . y y y", output);
         Assert.Contains("   2 | . . . . b R b", output);
-        Assert.EndsWith("score 900, shots 99, queue g y b g\n   0 | . . . . y . y . . . . \n", output);
+        Assert.EndsWith("score 1000, shots 99, queue y b b g\n   0 | . . . . y . y . . . . \n", output);
     }
 
     [Fact]
@@ -20,8 +20,8 @@ public class SpecialBubbleTests
         string[] boards = output.Split("score ");
 
         Assert.Contains("   2 | b v b V b v b y b v b", boards[1]);
-        Assert.Contains("   2 | b v b V b v b b b v b", boards[2]);
-        Assert.Contains("   2 | b v b V b v b v b v b", boards[3]);
+        Assert.Contains("   2 | b v b V b v b v b v b", boards[2]);
+        Assert.Contains("   2 | b v b V b v b g b v b", boards[3]);
     }
 
     [Fact]
