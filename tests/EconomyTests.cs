@@ -46,6 +46,19 @@ public class EconomyTests
         Assert.Contains("PlayerGems: 70", output);
     }
 
+    // A round that times out just short of the high score offers a second chance for gems: half the round-extend time (10 s), added once.
+    [Fact]
+    public void SecondChanceBoughtAddsItsTimeOnce()
+    {
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"playerLevel\":2,\"gems\":100,\"highestScore\":9000}");
+        player.environment["PLAYER_SEED"] = "7";
+        string[] steps = player.Run(Map + "tap PlayGameButton; wait 1; tap ConfirmButton; wait 9; shoot -4.5 0; wait 61; screen; tap ConfirmButton; wait 1; screen")
+            .Split("scene: ");
+
+        Assert.Contains("SecondChancePopup", steps[1]);
+        Assert.Contains("TimerText: Time Left: 3.98", steps[2]);
+    }
+
     [Fact]
     public void GemPackPurchaseIsNotPaid()
     {

@@ -18,8 +18,8 @@ public class ModeTests
         string output = Levels.TestPlay(Levels.File(Challenge, ". . . . y y y . . . 3", ". . . . g g"),
             "shoot 0 6.5; wait 3; board; shoot 2 -7.3; wait 1; shoot 0.5 7.5; wait 1; board; wait 3; screen");
 
-        Assert.Contains("score 200, shots 99, queue g y g y\n   0 | . . . . . . . . . . C", output);
-        Assert.EndsWith("scene: LevelEditor", output.Substring(0, output.IndexOf("\npopups", output.LastIndexOf("score 200"))));
+        // The win pops what is left (the colourless bubble) before the result, then the editor.
+        Assert.Contains("score 200, shots 99, queue g y g y\nscene: LevelEditor", output);
     }
 
     [Fact]
@@ -62,8 +62,7 @@ public class ModeTests
 
         Assert.Contains("   2 | . . y", output);
         Assert.Contains("score 75, shots 99, queue r y b g\n   0 | . . . . . . . . b b b \n   1 |  . . . . . . . . . g . \n", output);
-        Assert.Contains("score 1250", output);
-        Assert.Contains("scene: LevelEditor", output);
+        Assert.Contains("score 3250, shots 99, queue \nscene: LevelEditor", output);
     }
 
     [Fact]

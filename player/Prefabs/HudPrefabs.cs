@@ -29,6 +29,8 @@ public static class HudPrefabs
             Build.Fill(hud);
             // The super button's click (Inspector) activates a full super; the HUD clicks it itself when the meter fills.
             Build.Make<ClickCall>(Array.Find(go.GetComponentsInChildren<Button>(true), b => b.name == "SuperButton").gameObject, "target", hud, "method", "HandleSuperChompClick");
+            // The emoji count reads 0 until the HUD binds to the round (its first turn) and an emoji is rescued.
+            Array.Find(go.GetComponentsInChildren<Text>(true), t => t.name == "EmojiText").text = "0";
             SoundPrefabs.Add(go);
             Score(go, "ScoreText");
             ScoreMeter(go);

@@ -11,12 +11,6 @@ public class PlayMakerFSM : MonoBehaviour
         get { return m_fsm ?? (m_fsm = new Fsm(this)); }
     }
 
-    public string FsmName
-    {
-        get { return Fsm.Name; }
-        set { Fsm.Name = value; }
-    }
-
     public string ActiveStateName
     {
         get { return Fsm.ActiveStateName; }

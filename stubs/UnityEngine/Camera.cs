@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         private static readonly List<Camera> s_cameras = new List<Camera>();

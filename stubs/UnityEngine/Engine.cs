@@ -70,12 +70,6 @@ namespace UnityEngine
             }
         }
 
-        // An axis value (e.g. "Mouse ScrollWheel") for the next frame only.
-        public static void Axis(string name, float value)
-        {
-            Input.s_nextAxes[name] = value;
-        }
-
         // Sends a message (e.g. OnApplicationPause with true) to every active component in the scene.
         public static void SendToAll(string message, object arg)
         {

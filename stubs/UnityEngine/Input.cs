@@ -36,10 +36,8 @@ namespace UnityEngine
         internal static Vector3 s_pointer;
         internal static readonly bool[] s_pressed = new bool[3];
         internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
-        internal static Dictionary<string, float> s_nextAxes = new Dictionary<string, float>();
         private static readonly bool[] s_held = new bool[3], s_down = new bool[3], s_up = new bool[3];
         private static HashSet<KeyCode> s_keysHeld = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
-        private static Dictionary<string, float> s_axes = new Dictionary<string, float>();
         private static Vector3 s_lastPointer;
         private static Touch[] s_touches = new Touch[0];
 
@@ -95,9 +93,10 @@ namespace UnityEngine
             return s_keysUp.Contains(key);
         }
 
+        // No axis is moved: the player has no wheel or stick.
         public static float GetAxis(string axisName)
         {
-            return s_axes.TryGetValue(axisName, out float v) ? v : 0f;
+            return 0f;
         }
 
         // Turns the wanted state into this frame's state with one-frame down/up edges; the first pointer is also touch 0.
@@ -112,8 +111,6 @@ namespace UnityEngine
             s_keysDown = new HashSet<KeyCode>(s_keys.Except(s_keysHeld));
             s_keysUp = new HashSet<KeyCode>(s_keysHeld.Except(s_keys));
             s_keysHeld = new HashSet<KeyCode>(s_keys);
-            s_axes = s_nextAxes;
-            s_nextAxes = new Dictionary<string, float>();
             mousePosition = s_pointer;
             TouchPhase phase = s_down[0] ? TouchPhase.Began : s_up[0] ? TouchPhase.Ended
                 : s_pointer != s_lastPointer ? TouchPhase.Moved : TouchPhase.Stationary;
@@ -125,7 +122,6 @@ namespace UnityEngine
         {
             System.Array.Clear(s_pressed);
             s_keys.Clear();
-            s_nextAxes.Clear();
             BeginFrame();
             BeginFrame();
         }

@@ -6,12 +6,6 @@ namespace UnityEngine
         public Vector3[] positions = new Vector3[0];
         public Gradient colorGradient = new Gradient();
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, value); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             positions[index] = position;

@@ -38,7 +38,6 @@ public class EmojiServiceLoader : BaseServiceLoader
         AddService(typeof(InternetChecker), OrAdd(m_internetCheckerService));
         AddService(typeof(AndroidBackButtonService), OrAdd(m_androidBackButtonService));
         AddService(typeof(QualitySettingsService), OrAdd(m_qualityService));
-        AddService(typeof(DynamicFileService), OrAdd(m_dynamicFileService));
         AddService(typeof(EmojiCharacterService), new EmojiCharacterService());
         AddService(typeof(EmojiBlitzService), new EmojiBlitzService());
         AddService(typeof(IEmojiRescueService), OrAdd(m_emojiRescueService));

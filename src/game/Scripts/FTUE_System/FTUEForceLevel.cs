@@ -49,7 +49,7 @@ namespace QuameVio.Emoji
 
         public IEnumerator StartSoon()
         {
-            while (queue.activeBubble == null) yield return null;
+            yield return null;
             hud.ForceFrenzyPause(true);
             ForceLayout();
             FTUEManager.CallFTUE("FTUETest");

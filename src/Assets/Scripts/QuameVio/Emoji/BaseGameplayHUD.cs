@@ -21,7 +21,6 @@ namespace QuameVio.BubbleShooter
         {
             this.bubbleShooter = bubbleShooter;
             Setup();
-            Bind();
             bubbleShooter.ScoreChangedEvent += OnScoreChanged;
         }
 

@@ -2,8 +2,8 @@ using HutongGames.PlayMaker;
 
 namespace QuameVio.BubbleShooter.Actions
 {
-    // Wins (sending wonEvent) or loses the game when the shooter says so; otherwise finishes.
-    // After a loss the FSM stays here, so that a second chance can resume play.
+    // Sends wonEvent when the shooter says the game is won (the win's own states end it); otherwise finishes,
+    // after losing the game if the shooter says so (the turn loop then waits for a second chance to refill the queue).
     [ActionCategory("Bubble Shooter")]
     public class BubbleShooterCheckGameOver : BubbleShooterAction
     {
@@ -18,12 +18,12 @@ namespace QuameVio.BubbleShooter.Actions
             }
             if (bubbleShooter.IsGameWon())
             {
-                bubbleShooter.Win();
                 Fsm.Event(wonEvent);
             }
             else if (bubbleShooter.IsGameLost())
             {
                 bubbleShooter.Lose();
+                Finish();
             }
             else
             {

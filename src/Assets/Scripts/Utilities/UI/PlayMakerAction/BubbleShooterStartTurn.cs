@@ -2,7 +2,7 @@ using HutongGames.PlayMaker;
 
 namespace QuameVio.BubbleShooter.Actions
 {
-    // Starts a turn unless the game is over or out of bubbles, then lets the player aim and shoot.
+    // Starts a turn unless the game is over, then lets the player aim and shoot.
     [ActionCategory("Bubble Shooter")]
     public class BubbleShooterStartTurn : BubbleShooterAction
     {
@@ -12,7 +12,7 @@ namespace QuameVio.BubbleShooter.Actions
         {
             base.OnEnter();
             m_started = false;
-            if (bubbleShooter.isGameOver || bubbleShooter.IsGameLost())
+            if (bubbleShooter.isGameOver)
             {
                 return;
             }

@@ -2,7 +2,8 @@ using HutongGames.PlayMaker;
 
 namespace QuameVio.BubbleShooter.Actions
 {
-    // Waits for a shot, its landing (or the end of a bubble that doesn't land), and the pops and drops it causes.
+    // Waits for a shot, its landing (or the end of a bubble that doesn't land), and the pops and drops it causes;
+    // a shot fired meanwhile (input stays on, so the HUD stays bound) is the one waited for.
     [ActionCategory("Bubble Shooter")]
     public class BubbleShooterWaitForShot : BubbleShooterAction
     {
@@ -45,7 +46,7 @@ namespace QuameVio.BubbleShooter.Actions
         private void OnBubbleThrown(IBubble bubble)
         {
             m_shot = bubble;
-            bubbleShooter.inputEnabled = false;
+            m_landed = false;
         }
 
         private void OnBubbleLanded(IBubble bubble)

@@ -1,4 +1,4 @@
-// Stand-in for the native custom-keyboard plugin: keeps the stickers and manifests written to it (see DESIGN.md).
+// Stand-in for the native custom-keyboard plugin: keeps the stickers written to it; the manifests go nowhere (see DESIGN.md).
 using System.Collections.Generic;
 
 namespace QuameVio.ServerService
@@ -6,8 +6,6 @@ namespace QuameVio.ServerService
     public class CustomKeyboardService : ICustomKeyboard, IService
     {
         private readonly Dictionary<string, byte[]> m_images = new Dictionary<string, byte[]>();
-        private List<string> m_manifest = new List<string>();
-        private List<string> m_animatedManifest = new List<string>();
 
         public bool HasThisImage(string stickerName, bool isAnimated, bool isRalrenor)
         {
@@ -21,12 +19,10 @@ namespace QuameVio.ServerService
 
         public void SetManifestList(List<string> stickerNames, bool isRalrenor)
         {
-            m_manifest = new List<string>(stickerNames);
         }
 
         public void SetAnimatedManifestList(List<string> stickerNames, bool isRalrenor)
         {
-            m_animatedManifest = new List<string>(stickerNames);
         }
     }
 }

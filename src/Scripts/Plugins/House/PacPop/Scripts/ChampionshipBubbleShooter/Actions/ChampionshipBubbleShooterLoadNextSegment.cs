@@ -21,7 +21,7 @@ namespace QuameVio.PacPop
 
 			this.championshipBubbleShooter.SegmentLoadedEvent += OnSegmentLoadedEvent;
 
-			if (!this.championshipBubbleShooter.LoadNextSegment()) { OnSegmentLoadedEvent(); return; }
+			this.championshipBubbleShooter.LoadNextSegment();
 
 			if(this.scrollSFXID < 0)
 			{

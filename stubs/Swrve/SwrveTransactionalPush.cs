@@ -1,3 +1,4 @@
+// Stand-in for Swrve's transactional push service (pushes to Facebook friends): each push is logged, none is sent (see DESIGN.md).
 using System.Collections.Generic;
 using UnityEngine;
 
