@@ -17,10 +17,12 @@ public class ModeTests
     public void ChallengeIsWonByClearingItsBubbles()
     {
         string output = Levels.TestPlay(Levels.File(Challenge, ". . . . y y y . . . 3", ". . . . g g"),
-            "shoot 1.6 7.3; wait 1; board; wait 7; " + Levels.Confirm);
+            "shoot 1.6 7.3; wait 1; board; wait 7; board; " + Levels.Confirm);
 
         Assert.Contains("score 25, shots 99, queue y g g y\n   0 | . . . . . . . . . . C", output);
-        Levels.AssertResult(output, "Challenge", "1,000");
+        // The win pops what is left (the colourless bubble) before the result.
+        Assert.Contains("score 1500, shots 99, queue \nscene: Gameplay", output);
+        Levels.AssertResult(output, "Challenge", "1,500");
     }
 
     [Fact]
@@ -45,7 +47,7 @@ public class ModeTests
         Assert.Contains("   1 |  . C . . I", output);
         Assert.Contains("  10 | . . . . . . I", output);
         Assert.Contains("score 1100, shots 99, queue r r r r\n   0 | . . . . I . . . y y y", output);
-        Levels.AssertResult(output, "Championship", "1,175");
+        Levels.AssertResult(output, "Championship", "2,025");
 
         rows[10] = "r r r . . . . . b b b";
         output = Levels.TestPlay(Levels.File(Release("inky"), rows), "shoot 0 8; wait 3; board; shoot -0.5 7.4; wait 0.5; screen; wait 2.5; board");
@@ -62,7 +64,7 @@ public class ModeTests
 
         Assert.Contains("   2 | . . y", output);
         Assert.Contains("score 75, shots 99, queue y b b g\n   0 | . . . . . . . . b b b \n   1 |  . . . . . . . . . r . \n", output);
-        Levels.AssertResult(output, "Ghost Attack", "950");
+        Levels.AssertResult(output, "Ghost Attack", "2,950");
     }
 
     [Fact]

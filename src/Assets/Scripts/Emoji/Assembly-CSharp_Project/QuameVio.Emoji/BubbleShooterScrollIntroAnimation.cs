@@ -6,7 +6,7 @@ namespace QuameVio.BubbleShooter
     // Level intro: scrolls the board from its top rows down to the rows in play, over m_duration seconds.
     public class BubbleShooterScrollIntroAnimation : MonoBehaviour
     {
-        public float m_duration = 2f;
+        public float m_duration = 1.5f;
         public float m_timer;
 
         public IEnumerator Play(Board board)
