@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.Toggle (headless engine, see DESIGN.md).
 using System;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -18,7 +19,7 @@ namespace UnityEngine.UI
         // Not a serialized field here, so that filling a built scene's blank fields gives no toggle a group of its own.
         public ToggleGroup group { get; set; }
 
-        // In a group, the last toggle on stays on unless the group allows switching off.
+        // In a group, the toggle that comes on turns the others off, and the last one on stays on.
         public bool isOn
         {
             get { return m_IsOn; }
@@ -27,10 +28,16 @@ namespace UnityEngine.UI
                 if (m_IsOn != value)
                 {
                     m_IsOn = value;
-                    if (group != null && (m_IsOn || (!group.AnyTogglesOn() && !group.allowSwitchOff)))
+                    if (group != null && m_IsOn)
+                    {
+                        foreach (Toggle other in group.toggles.Where(t => t != this))
+                        {
+                            other.isOn = false;
+                        }
+                    }
+                    else if (group != null && !group.toggles.Any(t => t.isOn))
                     {
                         m_IsOn = true;
-                        group.NotifyToggleOn(this);
                     }
                     onValueChanged.Invoke(m_IsOn);
                 }

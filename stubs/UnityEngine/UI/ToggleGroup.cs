@@ -1,5 +1,6 @@
-// Stand-in for Unity's UnityEngine.UI.ToggleGroup (headless engine, see DESIGN.md): of the active toggles that name it as
-// their group, the one that comes on turns the others off.
+// Stand-in for Unity's UnityEngine.UI.ToggleGroup (headless engine, see DESIGN.md): the toggles that name it as their
+// group, of which one is on (Toggle.isOn keeps that rule).
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -7,19 +8,9 @@ namespace UnityEngine.UI
 {
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff;
-
-        public void NotifyToggleOn(Toggle toggle)
+        internal IEnumerable<Toggle> toggles
         {
-            foreach (Toggle other in FindObjectsOfType<Toggle>().Where(t => t.group == this && t != toggle))
-            {
-                other.isOn = false;
-            }
-        }
-
-        public bool AnyTogglesOn()
-        {
-            return FindObjectsOfType<Toggle>().Any(t => t.group == this && t.isOn);
+            get { return FindObjectsOfType<Toggle>().Where(t => t.group == this); }
         }
     }
 }

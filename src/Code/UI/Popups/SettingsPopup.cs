@@ -35,11 +35,8 @@ namespace QuameVio.Emoji
             m_sfxToggle.onValueChanged.AddListener(OnSfxToggled);
             m_bgmToggle.onValueChanged.AddListener(OnBgmToggled);
             // Connects to Facebook or logs out; hidden from players under age, as in the inbox and the leaderboard.
-            if (m_facebookButton != null)
-            {
-                m_facebookButton.gameObject.SetActive(!CoppaCompliance.IsUnderAge);
-                m_facebookButton.IsActive = true;
-            }
+            m_facebookButton.gameObject.SetActive(!CoppaCompliance.IsUnderAge);
+            m_facebookButton.IsActive = true;
         }
 
         protected override void OnDisable()
