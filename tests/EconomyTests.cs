@@ -109,14 +109,17 @@ public class EconomyTests
         Assert.Contains("TooltipText: Gene's super splits into a spray of bubbles.", output);
     }
 
+    // The pause popup is a settings popup too: resumed, the round's timer runs again.
     [Fact]
-    public void MusicTurnedOffIsKeptAfterARestart()
+    public void MusicTurnedOffIsKeptAfterARestartAndARoundPausedResumes()
     {
-        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18}");
+        using var player = new PlayerProcess().Write("playerData.json", "{\"playerAge\":18,\"playerLevel\":2}");
         player.Run(Map + "tap SettingsButton; wait 1; tap BgmToggle; wait 1");
-        string output = player.Run(Map + "tap SettingsButton; wait 1; screen");
+        string output = player.Run(Map + "tap SettingsButton; wait 1; screen; tap CloseButton; wait 1; tap PlayGameButton; wait 1; tap ConfirmButton; "
+            + "wait 9; tap PauseButton; wait 1; tap ResumeButton; wait 1; screen");
 
         Assert.Contains("BgmToggle: off", output);
         Assert.Contains("SfxToggle: on", output);
+        Assert.Contains("popups: GameplayHUD(Clone)\ntext EmojiText: 0\ntext TimerText: Time Left: 57.98", output);
     }
 }

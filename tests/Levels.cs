@@ -36,13 +36,14 @@ public static class Levels
         return path;
     }
 
-    // The round ended with the result popup of its mode (its title and the score), and its confirm went back to the editor.
+    // The round ended with the result popup of its mode (its title, the level and the score), and its confirm went back to the editor.
     public static void AssertResult(string output, string title, string score, string editor = "LevelEditor")
     {
         string[] screens = output.Split("scene: ");
         Assert.Contains("PacWinPopup(Clone)", screens[^2]);
         Assert.Contains($"text TallyScore: {score}\n", screens[^2]);
         Assert.Contains($"text Title: {title}\n", screens[^2]);
+        Assert.Contains("text LevelNumber: Level 1\n", screens[^2]);
         Assert.StartsWith(editor + "\n", screens[^1]);
     }
 

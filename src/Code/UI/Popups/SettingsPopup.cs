@@ -35,8 +35,12 @@ namespace QuameVio.Emoji
             m_sfxToggle.onValueChanged.AddListener(OnSfxToggled);
             m_bgmToggle.onValueChanged.AddListener(OnBgmToggled);
             // Connects to Facebook or logs out; hidden from players under age, as in the inbox and the leaderboard.
-            m_facebookButton.gameObject.SetActive(!CoppaCompliance.IsUnderAge);
-            m_facebookButton.IsActive = true;
+            // The pause popup, a SettingsPopup too, has no Facebook button.
+            if (m_facebookButton != null)
+            {
+                m_facebookButton.gameObject.SetActive(!CoppaCompliance.IsUnderAge);
+                m_facebookButton.IsActive = true;
+            }
         }
 
         protected override void OnDisable()
