@@ -89,6 +89,9 @@ namespace QuameVio.BubbleShooter {
 						coordinates.Add(new GridPosition(currentCol, currentRow));
 					}
 				}
+				if(coordinates.Count == 0) {
+					shouldStop = true;
+				}
 				layers.Add(layer, coordinates);
 				layer++;
 			}
