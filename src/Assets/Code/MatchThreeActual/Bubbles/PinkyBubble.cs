@@ -341,7 +341,7 @@ namespace QuameVio.Emoji {
 					// a) Face Right && Not end of grid && Empty (right-bottom OR right-top) grid
 					if(currentBubble.col < alignCheck) {
 						if(HasEmptySpot(currentBubble.col + 1, currentBubble.row)) {
-							if(HasPinkyBubbleAtThisGridWithDirection(currentBubble.col + 2, currentBubble.row, Direction.left)) {
+							if(currentBubble.col + 2 < board.colCount && HasPinkyBubbleAtThisGridWithDirection(currentBubble.col + 2, currentBubble.row, Direction.left)) {
 								// flip back (a.i)
 								currentBubble.Turn();
 								moveType.Add(currentBubble, 0);
@@ -366,7 +366,7 @@ namespace QuameVio.Emoji {
 				else {
 					if(currentBubble.col > 0) {
 						if(HasEmptySpot(currentBubble.col - 1, currentBubble.row)) {
-							if(HasPinkyBubbleAtThisGridWithDirection(currentBubble.col - 2, currentBubble.row, Direction.right)) {
+							if(currentBubble.col > 1 && HasPinkyBubbleAtThisGridWithDirection(currentBubble.col - 2, currentBubble.row, Direction.right)) {
 								// (j.ii)
 								currentBubble.Turn();
 								moveType.Add(currentBubble, 0);
