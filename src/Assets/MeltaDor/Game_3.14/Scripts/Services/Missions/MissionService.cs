@@ -91,8 +91,9 @@ namespace QuameVio.Emoji
                 // try to load the file
                 try 
                 {
-                    m_MissionDatabase = ScriptableObject.CreateInstance<MissionDatabase>();
-                    m_MissionDatabase.LoadFromJson(localPath);
+                    MissionDatabase loadedDatabase = ScriptableObject.CreateInstance<MissionDatabase>();
+                    loadedDatabase.LoadFromJson(localPath);
+                    m_MissionDatabase = loadedDatabase;
                 }
                 catch (System.Exception ex)
                 {
