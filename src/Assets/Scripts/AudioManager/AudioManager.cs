@@ -380,8 +380,9 @@ public class AudioManager : MonoBehaviour {
                 StopCoroutine(fadeInCoroutine);
             }
             fadeInCoroutine = StartCoroutine(StartBackgroundMusic(source, true));
-            stoppingBgms.Add(activeBgm);
-            StartCoroutine(StopBackgroundMusic(activeBgm));
+            AudioSource replacedBgm = secondary ? activeIntenseBgm : activeBgm;
+            stoppingBgms.Add(replacedBgm);
+            StartCoroutine(StopBackgroundMusic(replacedBgm));
         }
 
         if (secondary) {
@@ -403,6 +404,10 @@ public class AudioManager : MonoBehaviour {
 
         stoppingBgms.Add(activeBgm);
         StartCoroutine(StopBackgroundMusic(activeBgm));
+        if (activeIntenseBgm != null) {
+            stoppingBgms.Add(activeIntenseBgm);
+            StartCoroutine(StopBackgroundMusic(activeIntenseBgm));
+        }
         activeBgm = null;
         activeIntenseBgm = null;
     }
@@ -476,7 +481,9 @@ public class AudioManager : MonoBehaviour {
 
         if (fadeInCoroutine != null) {
             StopCoroutine(fadeInCoroutine);
-            activeBgm.volume = 0f;
+            if (activeBgm != null) {
+                activeBgm.volume = 0f;
+            }
             if (activeIntenseBgm != null) {
                 activeIntenseBgm.volume = 0f;
             }
