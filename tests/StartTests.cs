@@ -40,4 +40,13 @@ public class StartTests
         Assert.DoesNotContain("AgeGatePopup", again);
         Assert.Contains("text PlayerLives: 9", again);
     }
+
+    // The launcher aims again for a shot at the point of the last one, so both shots fire.
+    [Fact]
+    public void TwoShotsAtOnePointBothFire()
+    {
+        string output = Levels.TestPlay(Levels.File("", ". . . . y y y", ". . . . g g", ". . . . b b b"), "shoot -3 5.7; wait 3; shoot -3 5.7; wait 3; board");
+
+        Assert.Contains("score 0, shots 99, queue b b g y b\n   0 | . y . . y y y . . . . \n   1 |  . y . . g g", output);
+    }
 }

@@ -275,7 +275,7 @@ namespace QuameVio.BubbleShooter
             // Track and show trajectory
             if (tracking && frameForShooting > 1)
             {
-                if ((lastScreenTouchPoint - screenTouchLocation).sqrMagnitude > 0.1f) {
+                if (!isAiming || (lastScreenTouchPoint - screenTouchLocation).sqrMagnitude > 0.1f) {
                     if(!QualitySettingsService.IsAwesomeDevice) {
                         frameForShooting = 0;
                         if(QualitySettingsService.IsLowEndDevice) {
@@ -378,7 +378,7 @@ namespace QuameVio.BubbleShooter
                                 if (!dumb) { 
                                     basicBubbleTrajectory = new List<Vector2>(); 
                                     basicBubbleTrajectory.Add(activeBubble.gameObject.transform.position);
-                                    basicBubbleTrajectory.Add((touchLocation - activeBubble.gameObject.transform.position)); 
+                                    basicBubbleTrajectory.Add(touchLocation); 
                                 }
                                 var deeba = basicBubbleTrajectory.ToArray();                            
                                 this.Shoot(activeBubble, deeba, this.shootingSpeed);
