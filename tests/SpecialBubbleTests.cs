@@ -36,6 +36,14 @@ public class SpecialBubbleTests
     }
 
     [Fact]
+    public void SuperFillBubbleFillsTheSuperMeter()
+    {
+        string output = Levels.TestPlay(Levels.File("", ". . . . y y 40", ". . . . g g"), "shoot 1.6 7.3; wait 3; board");
+
+        Assert.Contains("score 25, shots 99, queue S y g g y y\n", output);
+    }
+
+    [Fact]
     public void FullSuperMeterPutsTheSuperInTheQueueAndItsShotClearsItsPattern()
     {
         using var player = new PlayerProcess().Write("playerData.json", "{\"playerLevel\":2,\"playerAge\":18}");

@@ -1834,7 +1834,7 @@ namespace QuameVio.Emoji
                 if (!stopSuperFill && didScore)
                 {
                     int howFull = Utils.MBSingleton<QuameVio.ServerService.BaseServiceLoader>.Get.GetService<EmojiCharacterService>().GetCharacterFillRate();
-                    float value = 1.0f / (howFull);
+                    float value = coloredBubble != null ? fillAmount / (GetSuperFillRate(typeToFill) * howFull) : fillAmount;
                     UpdateSuperValue(typeToFill, value);
                     if (null != m_chargeSFX)
                     {
