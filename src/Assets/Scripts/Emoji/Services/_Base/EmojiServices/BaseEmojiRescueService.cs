@@ -508,7 +508,11 @@ namespace QuameVio.Emoji
                 {
                     if (m_emojiTypesOnLevel.Count < MAX_EMOJI_TYPES_PER_LEVEL)
                     {
-                        m_emojiTypesOnLevel.Add(EmojiBaseData.GetClone(emojiBaseData));
+                        int rolledId = emojiBaseData.Id;
+                        if (!m_emojiTypesOnLevel.Exists(e => e.Id == rolledId))
+                        {
+                            m_emojiTypesOnLevel.Add(EmojiBaseData.GetClone(emojiBaseData));
+                        }
                         uniqueToThisLevel = true;
                     }
                     else
@@ -608,7 +612,14 @@ namespace QuameVio.Emoji
                     }), true);
                     if (textureArray != null && textureArray.Length > 0)
                     {
-                        SaveTextureToNativePlugin(textureArray[0].EncodeToPNG(), stickerName, emojiInfo.IsAnimated);
+                        try
+                        {
+                            SaveTextureToNativePlugin(textureArray[0].EncodeToPNG(), stickerName, emojiInfo.IsAnimated);
+                        }
+                        catch (UnityException)
+                        {
+                            Debug.LogError("Sticker texture is not read/write enabled. - " + stickerName);
+                        }
                     }
                 }
             }
