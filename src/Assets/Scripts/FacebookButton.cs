@@ -243,6 +243,8 @@ public class FacebookButton : MonoBehaviour
                 }
                 else
                 {
+                    SocialService.ConnectionSuccessfulEvent -= TrackSuccessfulLoginAnalytics;
+                    SocialService.ConnectionFailedEvent -= TrackFailedLoginAnalytics;
                     SocialService.ConnectionSuccessfulEvent += TrackSuccessfulLoginAnalytics;
                     SocialService.ConnectionFailedEvent += TrackFailedLoginAnalytics;
                     SocialService.Login();
@@ -251,6 +253,7 @@ public class FacebookButton : MonoBehaviour
                     if(RewardArt.activeSelf)
                     {
                         isAwardingIncent = true;
+                        QuameVio.Emoji.BaseSceneController.onFreeGiftClosed -= OnFacebookIncentCollected;
                         QuameVio.Emoji.BaseSceneController.onFreeGiftClosed += OnFacebookIncentCollected;
                     }
                 }
