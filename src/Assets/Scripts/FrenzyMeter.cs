@@ -96,7 +96,10 @@ public class FrenzyMeter : MonoBehaviour
     public void ForceModeOff()
     {
         IsPaused = true;
-        FrenzyModeTriggeredOffEvent();
+        if (FrenzyModeTriggeredOffEvent != null)
+        {
+            FrenzyModeTriggeredOffEvent();
+        }
         m_popupSystem.Stop();
     }
 
