@@ -518,14 +518,14 @@ namespace QuameVio.ServerService
 					// WWW was in error
 					yield return new WaitForSeconds(0.5f);
 					
-					//mark the file as queued only if it doesn't exist locally, then re-queue the request
+					//mark the file as unverified if it exists locally, otherwise as not downloaded, then re-queue the request
 					if (File.Exists(this.m_fileInfoDictionary[fileNameWithExt].LocalPath))
 					{
 						this.m_fileInfoDictionary[fileNameWithExt] = this.m_fileInfoDictionary[fileNameWithExt].SetState(FileStateEnum.UnverifiedLocal);
 					}
 					else
 					{
-						this.m_fileInfoDictionary[fileNameWithExt] = this.m_fileInfoDictionary[fileNameWithExt].SetState(FileStateEnum.Queued);
+						this.m_fileInfoDictionary[fileNameWithExt] = this.m_fileInfoDictionary[fileNameWithExt].SetState(FileStateEnum.NotQueued);
 					}
 					
 					this.m_downloadQueue.Add(new QueuedDownloadInfo(fileNameWithExt, callback, forceRedownload));
