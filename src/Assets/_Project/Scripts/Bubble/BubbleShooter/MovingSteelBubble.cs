@@ -24,6 +24,10 @@ namespace QuameVio.BubbleShooter
 		    base.OnSpawn();
 			SetArt(artPrefab, artPlacement);
 		    affectedBubble = null;
+		    if (movingSteelAnimator == null)
+		    {
+				movingSteelAnimator = GetComponentInChildren<Animator>();
+		    }
 		    if (movingSteelAnimator != null)
 		    {
 				movingSteelAnimator = GetComponentInChildren<Animator>();
@@ -113,10 +117,10 @@ namespace QuameVio.BubbleShooter
 
 		    turnCount++;
 
-		    if (turnCount != lastUpdated)
+		    if (Time.frameCount != lastUpdated)
 		    {
 				UpdateAllMovingSteelBubble(board);
-				lastUpdated = turnCount;
+				lastUpdated = Time.frameCount;
 			}			
 		}
 
@@ -278,6 +282,12 @@ namespace QuameVio.BubbleShooter
 			int? stateHash = null;
 			AnimatorStateInfo currentState;
 
+			if (movingSteelAnimator == null)
+			{
+				gameObject.transform.localPosition = board.GetPositionOnBoard(col, row);
+				yield break;
+			}
+
 			do
 			{
 				yield return null;
@@ -301,8 +311,11 @@ namespace QuameVio.BubbleShooter
 
 		public virtual void Turn()
 		{
-			movingSteelAnimator.SetBool("IsFacingRight", direction == Direction.right ? true : false);
-			movingSteelAnimator.SetTrigger("TurnAround");
+			if (movingSteelAnimator != null)
+			{
+				movingSteelAnimator.SetBool("IsFacingRight", direction == Direction.right ? true : false);
+				movingSteelAnimator.SetTrigger("TurnAround");
+			}
 		}
 
 		public virtual void Bounce()
