@@ -156,7 +156,13 @@ namespace QuameVio.BubbleShooter
 
         public override void OnDespawn()
         {
+            if (affectedBubble != null)
+            {
+                affectedBubble.PopEvent -= OnAffectedBubblePopped;
+                affectedBubble.DropEvent -= OnAffectedBubbleDropped;
+            }
             affectedBubble = null;
+            m_isCleanedUp = false;
             disableAnimatorOnHide = false;
             base.OnDespawn();
         }
