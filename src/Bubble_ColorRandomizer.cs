@@ -311,7 +311,7 @@ namespace QuameVio.BubbleShooter
 				random -= colorWeightList[i].weight;
 			}
 
-			return (BubbleColorMask)randomBubble;
+			return randomBubble ?? (BubbleColorMask)0;
 		}
 
 		/// <summary>
@@ -375,7 +375,7 @@ namespace QuameVio.BubbleShooter
 				random -= colorWeightList[i].weight;
 			}
 
-			return (BubbleColorMask)randomBubbleComplement;
+			return randomBubbleComplement ?? (BubbleColorMask)0;
 		}
 
 		/// <summary>
