@@ -35,6 +35,17 @@ public class ModeTests
         Levels.AssertResult(output, "Challenge", "25");
     }
 
+    // A swap while the Challenge's queue is down to two bubbles.
+    [Fact]
+    public void ChallengeSwapsAShortQueue()
+    {
+        string output = Levels.TestPlay(Levels.File(Challenge, ". . . . y y y . . . 3", ". . . . g g"),
+            "shoot 1.6 7.3; wait 1; shoot -2 5; wait 2; shoot -3 5; wait 2; board; key Space; wait 1; board");
+
+        Assert.Contains("score 725, shots 99, queue g y\n", output);
+        Assert.Contains("score 775, shots 99, queue y g y g y\n", output);
+    }
+
     [Fact]
     public void ChampionshipGhostsStealAreHitAndSegmentsLoadToTheWin()
     {

@@ -677,7 +677,7 @@ namespace QuameVio.BubbleShooter
         {
             yield return null;
             IBubble bubble = bubbleQueue[0];
-            bubbleQueue.Insert(4, bubble);
+            bubbleQueue.Insert(Mathf.Min(4, bubbleQueue.Count), bubble);
             bubbleQueue.RemoveAt(0);
             Reposition();
 
