@@ -55,8 +55,9 @@ namespace QuameVio.BubbleShooter
 			base.OnSpawn();
 			
 			// Hard set the lock state whether turning on or off.
-			isOn = !m_isOn;
-			isOn = m_isOn;
+			bool wasOn = m_isOn;
+			isOn = !wasOn;
+			isOn = wasOn;
 		}
 		
 		public virtual void OnTurnStart()
