@@ -195,7 +195,7 @@ public class PlayerDataContainer
             LogIt.Error(this, "Received response with bytesDownloaded " + request.bytesDownloaded);
         }
 
-        var response = Sony.MiniJSON.jsonDecode(request.text) as Hashtable;
+        var response = Sony.MiniJSON.jsonDecode(request.text) as Hashtable ?? new Hashtable();
         PlayerData loadedPlayerData = null;
         if (response.ContainsKey("playerData"))
         {
@@ -266,7 +266,8 @@ public class PlayerDataContainer
             else
             {
                 Debug.Log("\n   Sync complete, we should see this BEFORE the now-awarding message!");
-                loadedPlayerData.facebookId = idToLoad;
+                if (isFacebookId)
+                    loadedPlayerData.facebookId = idToLoad;
                 LogIt.Log("Successfully loaded player data.");
                 callback(true, false, false, loadedPlayerData);
                 request.Dispose();
@@ -425,7 +426,7 @@ public class PlayerDataContainer
             LogIt.Error(this, "Received response with bytesDownloaded " + request.bytesDownloaded);
         }
 
-        var response = Sony.MiniJSON.jsonDecode(request.text) as Hashtable;
+        var response = Sony.MiniJSON.jsonDecode(request.text) as Hashtable ?? new Hashtable();
         List<LeaderboardElement> fetchedLeaderboard = new List<LeaderboardElement>();
         if (response.ContainsKey("leaderboard"))
         {
