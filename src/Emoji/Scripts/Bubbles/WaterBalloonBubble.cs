@@ -28,6 +28,7 @@ namespace QuameVio.Emoji
         {
             potentialMask = BubbleColorMask.none;
             m_hasActivated = false;
+            m_hasPopped = false;
             SetArt(m_artPrefab, artPlacement);
             base.OnSpawn();
         }
