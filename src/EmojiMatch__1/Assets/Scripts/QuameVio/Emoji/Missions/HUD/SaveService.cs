@@ -85,7 +85,15 @@ namespace QuameVio.Emoji
         {
             if (File.Exists(FilePath))
             {
-                m_playerData = JsonConvert.DeserializeObject<PlayerData>(File.ReadAllText(FilePath));
+                try
+                {
+                    m_playerData = JsonConvert.DeserializeObject<PlayerData>(File.ReadAllText(FilePath));
+                }
+                catch (Exception e)
+                {
+                    LogIt.Warn(this, "Could not read saved profile: " + e.Message);
+                    m_playerData = null;
+                }
             }
             if (m_playerData == null)
             {
