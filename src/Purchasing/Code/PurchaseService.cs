@@ -119,6 +119,12 @@ namespace QuameVio.Purchasing
                 productDefinitions.Add(pd);
             }
 
+            if (StoreController == null)
+            {
+                LogIt.Error(this, "Cannot add skus before initialization has completed.");
+                return;
+            }
+
             StoreController.FetchAdditionalProducts(productDefinitions,
                                             OnProductsFetchedSuccess,
                                             OnProductsFetchedFailed);
@@ -187,10 +193,7 @@ namespace QuameVio.Purchasing
                     LogIt.Error(this, "PurchaseFailure did not give a receipt. Is this expected behaviour?");
                 }
 
-                UnfulfilledConsumables[failed] = () =>
-                {
-                    FulfillUnfulfilled(failed);
-                };
+                UnfulfilledConsumables[failed] = CreateFulfillmentAction(failed);
             }
 
             DispatchPurchaseCallback(failed.definition.id, failed,
@@ -431,7 +434,9 @@ namespace QuameVio.Purchasing
                 }
                 else
                 {
-                    InitializationCallback(success);
+                    Action<bool> callback = InitializationCallback;
+                    InitializationCallback = null;
+                    callback(success);
                 }
             }
             catch (Exception eks)
