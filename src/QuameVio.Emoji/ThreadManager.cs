@@ -15,6 +15,11 @@ namespace QuameVio.Threads
             {
                 s_actions.Enqueue(action);
             }
+        }
+
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+        private static void CreateInstance()
+        {
             if (s_instance == null)
             {
                 GameObject go = new GameObject("ThreadManager");
