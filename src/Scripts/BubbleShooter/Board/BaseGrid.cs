@@ -235,7 +235,7 @@ namespace QuameVio.BubbleShooter
 
         public virtual int GetCellsNonAlloc(T[] preAllocatedArray, int col, int row)
         {
-            if (row < 0 || col < 0)
+            if (row < 0 || col < 0 || col > colCount - 1)
             {
                 return 0;
             }
@@ -467,7 +467,7 @@ namespace QuameVio.BubbleShooter
 
                 foreach (var gridCell in itemsToBeRemoved)
                 {
-                    RemoveCells(gridCell.col, gridCell.row);
+                    RemoveCell(gridCell.col, gridCell.row, layer);
                 }
 
                 // Then shift the remaining cells up and reindex them
