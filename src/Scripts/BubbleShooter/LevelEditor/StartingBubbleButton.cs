@@ -41,7 +41,7 @@ namespace QuameVio.BubbleShooter.LevelEditor
                     colorName.text = m_activeColorMask == BubbleColorMask.none ? "RANDOM" :  m_activeColorMask.ToString().ToUpper();
 
                     int index = 0;
-                    foreach (BubbleColorMask color in Enum.GetValues(typeof(BubbleColorMask)))
+                    foreach (BubbleColorMask color in colors)
                     {
                         if (color == m_activeColorMask)
                         {
