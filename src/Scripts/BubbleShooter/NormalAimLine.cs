@@ -87,8 +87,10 @@ namespace QuameVio.BubbleShooter
                 }
 
                 if (m_points != null && m_points.Length == value.Length) {
-                    if (Mathf.Abs(m_points[0].x - value[0].x) > float.Epsilon ||
-                        Mathf.Abs(m_points[1].y - value[1].y) > float.Epsilon) {
+                    bool changed = false;
+                    for (int i = 0; i < value.Length; i++)
+                        if (!m_points[i].Equals(value[i])) changed = true;
+                    if (changed) {
                         m_points = value;
                         UpdateCaches();
                     }
@@ -297,7 +299,7 @@ namespace QuameVio.BubbleShooter
                 }
 
                 //handle extra circles on the near end
-                while (firstCircle.distanceFromOrigin - distanceBetweenCircles >= 0) {
+                while (firstCircle != null && firstCircle.distanceFromOrigin - distanceBetweenCircles >= 0) {
                     AimLineCircle circle = GetCircle();
 
                     circle.distanceFromOrigin = firstCircle.distanceFromOrigin - distanceBetweenCircles;
