@@ -180,7 +180,7 @@ namespace QuameVio.BubbleShooter
 
             poolable.gameObject.transform.SetParent(prefabContainer);
 
-            SpriteRenderer[] allRenderers = prefab.GetComponentsInChildren<SpriteRenderer>();
+            SpriteRenderer[] allRenderers = poolable.gameObject.GetComponentsInChildren<SpriteRenderer>(true);
             if (allRenderers.Length > 0)
             {
                 for (int i = 0; i < allRenderers.Length; i++)
