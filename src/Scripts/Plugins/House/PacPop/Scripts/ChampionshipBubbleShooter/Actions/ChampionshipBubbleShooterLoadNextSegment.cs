@@ -17,6 +17,7 @@ namespace QuameVio.PacPop
 			if((this.bubbleShooter as FoodBubbleShooter).IsBonusModeEnabled)
 			{
 				this.Finish();
+				return;
 			}
 
 			this.championshipBubbleShooter.SegmentLoadedEvent += OnSegmentLoadedEvent;
