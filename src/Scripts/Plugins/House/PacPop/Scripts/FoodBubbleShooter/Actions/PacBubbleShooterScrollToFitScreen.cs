@@ -26,6 +26,8 @@ namespace QuameVio.PacPop
 			if(this.pacBubbleShooter.IsBonusModeEnabled)
 			{
 				this.Finish();
+
+				return;
 			}
 
 			float scrollAmount = this.bubbleShooter.board.GetScrollAmount(this.maxRowsOnScreen, true);
