@@ -648,6 +648,7 @@ namespace QuameVio.Emoji
                     int releaseIndex = ghost.GhostReleaseIndex;
 
                     int spinCheck = 0;
+                    exitEarly = false;
 
                     while (!exitEarly)
                     {
