@@ -334,6 +334,8 @@ namespace QuameVio.BubbleShooter
             base.OnDespawn();
             PoolManager.PoolObject(m_artPrefabVulnerableInstance);
             m_artPrefabVulnerableInstance = null;
+            m_vulnerableAnimator = null;
+            m_ghostAnimator = null;
             PoolManager.PoolObject(m_artPrefabEyesInstance);
             m_artPrefabEyesInstance = null;
         }
