@@ -22,7 +22,7 @@ namespace QuameVio.Emoji
 			Action<T> screenInitializerDelegate = null)
 			where T : class, IScreenController
 		{
-            prevScreenType = oldScreen.GetType();
+            prevScreenType = oldScreen != null ? oldScreen.GetType() : null;
 
 			if (LoadStartEvent != null)
 			{
