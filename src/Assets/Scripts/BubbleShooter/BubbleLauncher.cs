@@ -286,14 +286,14 @@ namespace QuameVio.BubbleShooter
 
                     IBubble activeBubble = bubbleQueue.activeBubble;
                     flyToTouchLocation = activeBubble as IFlyToTouchLocation != null;
-                    bool tempsmg = this.GetTrajectory(bubbleQueue.activeBubble.gameObject.transform.position,
+                    bool hasTrajectory = this.GetTrajectory(bubbleQueue.activeBubble.gameObject.transform.position,
                                                                             touchLocation - bubbleQueue.activeBubble.gameObject.transform.position,
                                                                             false,
                                                                             out points);
                     this.trajectory = points.ToArray();
                     aimLine.SetColorMask(bubbleQueue.activeBubble.bubbleColorMask);
 
-                    if (tempsmg)
+                    if (hasTrajectory)
                     { 
                         if(flyToTouchLocation) {
                             points = new List<Vector2>();
@@ -370,18 +370,17 @@ namespace QuameVio.BubbleShooter
                             else
                             {                                
                                 List<Vector2> basicBubbleTrajectory;
-                                var dumb = this.GetTrajectory(
+                                var hasTrajectory = this.GetTrajectory(
                                     activeBubble.gameObject.transform.position,
                                     touchLocation - activeBubble.gameObject.transform.position,
                                     dontLandOnBoard != null,out basicBubbleTrajectory
                                 );
-                                if (!dumb) { 
+                                if (!hasTrajectory) { 
                                     basicBubbleTrajectory = new List<Vector2>(); 
                                     basicBubbleTrajectory.Add(activeBubble.gameObject.transform.position);
                                     basicBubbleTrajectory.Add(touchLocation); 
                                 }
-                                var deeba = basicBubbleTrajectory.ToArray();                            
-                                this.Shoot(activeBubble, deeba, this.shootingSpeed);
+                                this.Shoot(activeBubble, basicBubbleTrajectory.ToArray(), this.shootingSpeed);
                             }
                         }
                     }
