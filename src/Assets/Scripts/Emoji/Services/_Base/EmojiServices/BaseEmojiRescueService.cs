@@ -508,8 +508,7 @@ namespace QuameVio.Emoji
                 {
                     if (m_emojiTypesOnLevel.Count < MAX_EMOJI_TYPES_PER_LEVEL)
                     {
-                        int rolledId = emojiBaseData.Id;
-                        if (!m_emojiTypesOnLevel.Exists(e => e.Id == rolledId))
+                        if (!m_emojiTypesOnLevel.Exists(e => e.Id == emojiBaseData.Id))
                         {
                             m_emojiTypesOnLevel.Add(EmojiBaseData.GetClone(emojiBaseData));
                         }
