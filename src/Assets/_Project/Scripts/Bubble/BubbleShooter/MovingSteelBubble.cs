@@ -24,10 +24,7 @@ namespace QuameVio.BubbleShooter
 		    base.OnSpawn();
 			SetArt(artPrefab, artPlacement);
 		    affectedBubble = null;
-		    if (movingSteelAnimator == null)
-		    {
-				movingSteelAnimator = GetComponentInChildren<Animator>();
-		    }
+		    movingSteelAnimator = GetComponentInChildren<Animator>();
 		    if (movingSteelAnimator != null)
 		    {
 				movingSteelAnimator = GetComponentInChildren<Animator>();
