@@ -92,7 +92,6 @@ namespace QuameVio.Emoji
                 catch (Exception e)
                 {
                     LogIt.Warn(this, "Could not read saved profile: " + e.Message);
-                    m_playerData = null;
                 }
             }
             if (m_playerData == null)
