@@ -36,6 +36,17 @@ public class EconomyTests
         Assert.Contains("CollectionStatus: 1 / 29", steps[3]);
     }
 
+    // Rescues past a collected emoji's need (10 of 1) pay a coin each, once: 100 coins, the daily gift's 100 and 9.
+    [Fact]
+    public void ExtraRescuesOfACollectedEmojiPayTheirCoinsOnce()
+    {
+        using var player = new PlayerProcess().Write("playerData.json",
+            "{\"playerLevel\":2,\"playerAge\":18,\"coins\":100,\"emojiSavedData\":[{\"Id\":0,\"AmountRescued\":10,\"ProgressBar\":10}]}");
+        string output = player.Run(Map + "tap CollectionButton; wait 8; screen");
+
+        Assert.Contains("PlayerCoins: 209", output);
+    }
+
     [Fact]
     public void HeartsBoughtWithGems()
     {

@@ -239,7 +239,7 @@ namespace QuameVio.Emoji{
 
         private void HandleFlyToEffectFinishedEmoji(EmojiSaved thisEmoji)
         {
-            SaveService.Instance.playerData.ReceivedCurrencyTracked(1, "smallGoldCollect", CurrencyTypeEnum.COINS, false, CurrencyEffectorEnum.INGAME_BOX);
+            // The coins were credited all at once in IncrimentCoins.
         }
 
         private IEnumerator PlayCollectionAnimation()
