@@ -338,7 +338,7 @@ public class PlayerDataContainer
             yield break;
         }
 
-        if(!string.IsNullOrEmpty(request.error))
+        if(request.text != "{}")
         {
           LogIt.Error("EmojiDyanmoDB", "AWS: Save Unsuccessful\n" + request.text);
             request.Dispose();
