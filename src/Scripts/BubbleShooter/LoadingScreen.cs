@@ -41,9 +41,9 @@ namespace QuameVio.BubbleShooter
                         {
                             Debug.LogError("Cannot find Loader object from the scene. Cannot find Loader from Resources folder: " + path);
                         }
-
-                        s_loader.PreLoadLevelEvent += OnPreLevelLoad;
                     }
+
+                    s_loader.PreLoadLevelEvent += OnPreLevelLoad;
                 }
 
                 return s_loader;
