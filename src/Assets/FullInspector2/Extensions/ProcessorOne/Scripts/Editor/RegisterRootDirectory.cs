@@ -1,5 +1,5 @@
 public class UpdateFullInspectorRootDirectory : FullInspector.fiSettingsProcessor {
     public void Process() {
-		FullInspector.fiSettings.RootDirectory = "Assets/BubbleShooterFramework/ThirdParty/FullInspector2/";
+		FullInspector.fiSettings.RootDirectory = "Assets/FullInspector2/";
     }
 }
